@@ -1,0 +1,35 @@
+namespace GameMaterial
+{
+    using GameMaterial.Entities.Towers;
+    using Microsoft.Xna.Framework;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Xml.Linq;
+    
+    public class TowerDictionary
+    {
+        public static List<DTower> Dictionary_Tower = new List<DTower>();
+
+        public TowerDictionary()
+        {
+        }
+
+        public void LoadData()
+        {
+            IEnumerable<XElement> enumerable = from x in XDocument.Load(TitleContainer.OpenStream("Content\\Resources\\TowerDictionary.xml")).Document.Descendants(XName.Get("DTower"))
+                select x;
+            XElement element = null;
+            foreach (XElement element2 in enumerable)
+            {
+                element = element2;
+                DTower item = new DTower();
+                item.element = (Tower.TowerElement)Enum.Parse(typeof(Tower.TowerElement), element.Attribute("Element").Value, false);
+                item.type = (Tower.TowerType)Enum.Parse(typeof(Tower.TowerType), element.Attribute("Type").Value, false);
+                item.level = int.Parse(element.Attribute("Level").Value);
+                item.stats = new Stats(int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("damage")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("cost")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("range")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("fireRate")).Value), ((float) int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("uDamage")).Value)) / 100f, int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("uDuration")).Value));
+                Dictionary_Tower.Add(item);
+            }
+        }
+    }
+}

@@ -1,0 +1,271 @@
+namespace GameMaterial
+{
+    using Audio;
+    using GameMaterial.Entities;
+    using GameMaterial.Entities.Enemies;
+    using GameMaterial.Entities.Towers;
+    using Graphics.Animation;
+    using Microsoft.Xna.Framework;
+    using System;
+    using System.Collections.Generic;
+    
+    public class TowerManager
+    {
+        public TowerDictionary towerDictionary = new TowerDictionary();
+        public List<Tower> towers = new List<Tower>();
+        public List<Tower> walls = new List<Tower>();
+        public List<Tower> activeTowers = new List<Tower>();
+        public List<Tower> blocks = new List<Tower>();
+        public int[] tower_counts = new int[5];
+        public int repetitionCharge = 5;
+        public TowerRadiusRing radiusRing;
+        private float temp = 10000f;
+
+        public TowerManager()
+        {
+            this.radiusRing = new TowerRadiusRing();
+        }
+
+        public DTower GetTowerData(Tower.TowerElement element, Tower.TowerType type, int level)
+        {
+            foreach (DTower tower in TowerDictionary.Dictionary_Tower)
+            {
+                if (((tower.element == element) && (tower.type == type)) && (tower.level == level))
+                {
+                    return tower;
+                }
+            }
+            return null;
+        }
+
+        public void CreateTower(DTower t, Rectangle loc, Point gridLoc, int costSoFar)
+        {
+            SoundManager.PlaySound("Scribble");
+            if (t.type == Tower.TowerType.ARROW)
+            {
+                ArrowTower tower8 = new ArrowTower(t);
+                tower8.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                tower8.position.X = tower8.boundingBox.X = loc.Center.X - 1;
+                tower8.position.Y = tower8.boundingBox.Y = loc.Center.Y - 1;
+                tower8.gridLocation = gridLoc;
+                tower8.totalCost = costSoFar + tower8.stats.cost;
+                if (this.tower_counts[0] != 0)
+                {
+                    tower8.totalCost += this.repetitionCharge;
+                }
+                tower8.fullColor = tower8.curColor = new Color((int)(135 + (tower8.level * 40)), (int)(135 + (tower8.level * 40)), (int)(135 + (tower8.level * 40)), 0xff);
+                this.towers.Add(tower8);
+                this.activeTowers.Add(tower8);
+                this.tower_counts[0]++;
+            }
+            if (t.type == Tower.TowerType.CANNON)
+            {
+                CannonTower tower7 = new CannonTower(t);
+                tower7.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                tower7.position.X = tower7.boundingBox.X = loc.Center.X - 1;
+                tower7.position.Y = tower7.boundingBox.Y = loc.Center.Y - 1;
+                tower7.gridLocation = gridLoc;
+                tower7.totalCost = costSoFar + tower7.stats.cost;
+                if (this.tower_counts[1] != 0)
+                {
+                    tower7.totalCost += this.repetitionCharge;
+                }
+                tower7.fullColor = tower7.curColor = new Color((int)(135 + (tower7.level * 40)), (int)(135 + (tower7.level * 40)), (int)(135 + (tower7.level * 40)), 0xff);
+                this.towers.Add(tower7);
+                this.activeTowers.Add(tower7);
+                this.tower_counts[1]++;
+            }
+            if (t.type == Tower.TowerType.SONIC)
+            {
+                SonicTower tower6 = new SonicTower(t);
+                tower6.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                tower6.position.X = tower6.boundingBox.X = loc.Center.X - 1;
+                tower6.position.Y = tower6.boundingBox.Y = loc.Center.Y - 1;
+                tower6.gridLocation = gridLoc;
+                tower6.totalCost = costSoFar + tower6.stats.cost;
+                if (this.tower_counts[2] != 0)
+                {
+                    tower6.totalCost += this.repetitionCharge;
+                }
+                tower6.fullColor = tower6.curColor = new Color((int)(135 + (tower6.level * 40)), (int)(135 + (tower6.level * 40)), (int)(135 + (tower6.level * 40)), 0xff);
+                this.towers.Add(tower6);
+                this.activeTowers.Add(tower6);
+                this.tower_counts[2]++;
+            }
+            if (t.type == Tower.TowerType.ANTIAIR)
+            {
+                AntiAir air = new AntiAir(t);
+                air.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                air.position.X = air.boundingBox.X = loc.Center.X - 1;
+                air.position.Y = air.boundingBox.Y = loc.Center.Y - 1;
+                air.gridLocation = gridLoc;
+                air.totalCost = costSoFar + air.stats.cost;
+                if (this.tower_counts[3] != 0)
+                {
+                    air.totalCost += this.repetitionCharge;
+                }
+                air.fullColor = air.curColor = new Color((int)(135 + (air.level * 40)), (int)(135 + (air.level * 40)), (int)(135 + (air.level * 40)), 0xff);
+                this.towers.Add(air);
+                this.activeTowers.Add(air);
+                this.tower_counts[3]++;
+            }
+            if (t.type == Tower.TowerType.WALL)
+            {
+                Wall wall = new Wall(t);
+                wall.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                wall.position.X = wall.boundingBox.X = loc.Center.X - 1;
+                wall.position.Y = wall.boundingBox.Y = loc.Center.Y - 1;
+                wall.gridLocation = gridLoc;
+                wall.CreateAndUpdateTower(this.walls);
+                wall.totalCost = wall.stats.cost + costSoFar;
+                this.towers.Add(wall);
+                this.walls.Add(wall);
+            }
+        }
+
+        public int GetCostOfTowerAt(Point _towerGridLoc)
+        {
+            foreach (Tower tower in this.towers)
+            {
+                if (tower.gridLocation == _towerGridLoc)
+                {
+                    return tower.totalCost;
+                }
+            }
+            return 0;
+        }
+
+        public int GetCountOfTowers(Tower.TowerType type, Tower.TowerElement element)
+        {
+            int num = 0;
+            if (this.tower_counts[(int)type] == 0)
+            {
+                return 0;
+            }
+            foreach (Tower tower in this.towers)
+            {
+                if ((tower.type == type) && (tower.element == element))
+                {
+                    num++;
+                }
+            }
+            return num;
+        }
+
+        public void RemoveTower(Point _towerGridLoc)
+        {
+            SoundManager.PlaySound("Erase");
+            foreach (Tower t in this.towers)
+            {
+                if (t.gridLocation == _towerGridLoc)
+                {
+                    if (!t.isWall && !t.isBlock)
+                    {
+                        this.tower_counts[(int)t.type]--;
+                        this.towers.Remove(t);
+                        this.activeTowers.Remove(t);
+                        GameController.QueueRemoveContent.Add(t);
+                    }
+                    else
+                    {
+                        foreach (Wall wall in this.walls)
+                        {
+                            if (wall.gridLocation == t.gridLocation)
+                            {
+                                wall.RemoveAndUpdateTower(this.walls);
+                                break;
+                            }
+                        }
+                        if (t.isWall)
+                        {
+                            this.walls.Remove(t);
+                        }
+                        else
+                        {
+                            this.blocks.Remove(t);
+                        }
+                        this.towers.Remove(t);
+                        GameController.QueueRemoveContent.Add(t);
+                    }
+                    return;
+                }
+            }
+        }
+
+        public void Update(List<Entity> activeEnemies)
+        {
+            if (GameController.UserFocus != null)
+            {
+                if (!this.radiusRing.Enabled && !GameController.UserFocus.isWall)
+                {
+                    this.radiusRing.CreateRing(GameController.UserFocus.position, GameController.UserFocus.stats.range);
+                }
+            }
+            else
+            {
+                this.radiusRing.HideRing();
+            }
+            foreach (Tower tower3 in this.activeTowers)
+            {
+                if (tower3.canAttack)
+                {
+                    if (((tower3.target != null) && tower3.Enabled) && activeEnemies.Contains(tower3.target))
+                    {
+                        tower3.distanceFromTarget = Vector2.Distance(tower3.position, tower3.target.position);
+                        if (tower3.distanceFromTarget < tower3.stats.range)
+                        {
+                            tower3.Attack();
+                            tower3.canAttack = false;
+                            tower3.cooldown = 0;
+                        }
+                        else
+                        {
+                            tower3.target = null;
+                        }
+                        continue;
+                    }
+                    tower3.distanceFromTarget = 1000f;
+                    foreach (Entity entity in activeEnemies)
+                    {
+                        if (entity.Enabled && ((!entity.isFlying || tower3.canAttackAir) && (entity.isFlying || tower3.canAttackGround)))
+                        {
+                            this.temp = Vector2.Distance(tower3.position, entity.position);
+                            if (this.temp < tower3.distanceFromTarget)
+                            {
+                                tower3.target = entity;
+                                tower3.distanceFromTarget = this.temp;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public void UnloadTowerManager()
+        {
+            for (int i = 0; i < this.towers.Count; i++)
+            {
+                this.towers[i] = null;
+            }
+            for (int j = 0; j < this.walls.Count; j++)
+            {
+                this.walls[j] = null;
+            }
+            for (int k = 0; k < this.blocks.Count; k++)
+            {
+                this.blocks[k] = null;
+            }
+            this.towers.Clear();
+            this.walls.Clear();
+            this.blocks.Clear();
+            this.activeTowers.Clear();
+            this.towers = null;
+            this.activeTowers = null;
+            this.walls = null;
+            this.blocks = null;
+            this.activeTowers = null;
+            this.radiusRing = null;
+            this.towerDictionary = null;
+        }
+    }
+}
