@@ -157,6 +157,19 @@ namespace Graphics.Animation
 
 
       //--------------------------------------------------------------------------------//
+      // Constructors: the origin stays at the top left
+      public AnimatedEntity( string _imageLocation, int _imagesPerRow, int _rowsPerImage, int _frameDelay, float _depth )
+         : this( _imageLocation, _imagesPerRow, _rowsPerImage, _frameDelay, _depth, false )
+      {
+      }
+      public AnimatedEntity( string _imageLocation, float _depth )
+         : this( _imageLocation, _depth, false )
+      {
+      }
+
+
+
+      //--------------------------------------------------------------------------------//
       // Description : Updates the animated entity based off of it's animation state  and the time since since previous frame
       public override void Update()
       {
@@ -348,6 +361,10 @@ namespace Graphics.Animation
          {
             origin = Vector2.Zero;
          }
+      }
+      public void ChangeSprite( string _imageLocation, int _imagesPerRow, int _rowsPerImage, int _frameDelay, float _depth )
+      {
+         ChangeSprite( _imageLocation, _imagesPerRow, _rowsPerImage, _frameDelay, _depth, false );
       }
 
 

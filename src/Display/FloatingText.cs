@@ -82,6 +82,10 @@ namespace Graphics.Display
 
          scaleToFit = true;
       }
+      public FloatingText( FloatingText.Alignment _alignment, Rectangle _boundingBox, SpriteFont _font, Color _color, float _depth )
+         : this( _alignment, _boundingBox, _font, _color, _depth, 1f )
+      {
+      }
 
 
 

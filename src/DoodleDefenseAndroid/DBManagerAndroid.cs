@@ -4,12 +4,9 @@ using System.IO;
 using System.Net;
 using System.Xml;
 using System.Xml.Serialization;
-using Doodle_Defense.Content;
 using Doodle_Defense.GameMaterial;
-using Doodle_Defense.GameMaterial.HighScores;
 using GameMaterial.HighScores;
 using Java.Lang;
-using Microsoft.Xna.Framework.Net;
 
 namespace Doodle_Defense
 {

@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -12,7 +11,6 @@ using Graphics;
 using Graphics.Animation; //AnimatedEntity, Entity
 using GameMaterial.Entities; //UserEntity
 using GameMaterial.Entities.Enemies; //AIEnemy
-using GameMaterial.Entities.Spellcasters; //AISpellcaster
 #endregion
 
 namespace Doodle_Defense.GameMaterial.Index

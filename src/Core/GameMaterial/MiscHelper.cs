@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Provider;
 using System.Diagnostics;
 using System.Security.Cryptography;
-using Android.Gestures;
 using GameMaterial.Screens;
 using Android.App;
 using System;

@@ -8,7 +8,7 @@ using Graphics.Animation;
 using Graphics.InputManager;
 using Graphics.ScreenManager.Resolution;
 using Graphics.Display;
-using Graphics.Audio;
+using Audio;
 
 
 

@@ -8,7 +8,6 @@ using Doodle_Defense;
 using Doodle_Defense.GameMaterial;
 using Java.Lang;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 
 namespace DoodleDefenseAndroid.Ads
 {

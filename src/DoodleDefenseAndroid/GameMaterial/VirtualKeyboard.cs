@@ -8,7 +8,7 @@ using Android.Text;
 using Java.Lang;
 using Android.Views.InputMethods;
 using Microsoft.Xna.Framework;
-using Doodle_Defense.Graphics.ScreenManager.Resolution;
+using Graphics.ScreenManager.Resolution;
 
 namespace DoodleDefenseAndroid.GameMaterial
 {

@@ -4,12 +4,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Doodle_Defense;
 using Graphics.ScreenManager;
+using Resolution = Graphics.ScreenManager.Resolution;
 using Graphics.InputManager;
 using Graphics.Settings;
 using Graphics.Display.Buttons;
 using Graphics.Display;
 using Graphics.Animation;
-using GameMaterial.Towers;
 
 namespace GameMaterial.Screens
 {

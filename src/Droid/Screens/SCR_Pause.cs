@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Graphics.Animation;
 using Graphics.Display;
 using Graphics.ScreenManager;
+using Resolution = Graphics.ScreenManager.Resolution;
 using Graphics.InputManager;
 using Graphics.Display.Buttons;
 using Graphics.Settings;

@@ -6,13 +6,13 @@ using GameMaterial.Levels;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Input;
 
 using Graphics;
 using Graphics.ScreenManager;
+using Resolution = Graphics.ScreenManager.Resolution;
 using Graphics.Display.Buttons;
 using Graphics.InputManager;
 using Graphics.Animation;

@@ -8,6 +8,11 @@ namespace GameMaterial.Entities.Enemies
 {
     class Normal : Entity
     {
+        public Normal(Vector2 _position)
+            : this(_position, 50, false)
+        {
+        }
+
         public Normal(Vector2 _position, int levelDiff, bool _boss)
             : base("Artwork\\Enemies\\NORMAL", 1, 1, 1, 0.5f)
         {

@@ -1,5 +1,5 @@
-using Doodle_Defense.Graphics.Animation;
-using Doodle_Defense.Graphics.Display;
+using Graphics.Animation;
+using Graphics.Display;
 using GameMaterial;
 using GameMaterial.Entities.Enemies;
 using Microsoft.Xna.Framework;

@@ -42,7 +42,7 @@ namespace GameMaterial.Screens
                 //Draw StartNodes && EndNodes
                 int pathIndex = 0;
                 Color PathColor = new Color(200, 255, 200, 255);
-                LevelLoader.Pt[] PathStart = GameMaterial.LevelLoader.LevelLoader.LoadedLevel.Starts;
+                LevelLoader.Pt[] PathStart = GameMaterial.LevelLoader.LevelLoader.LoadedLevel.Starts.ToArray();
                 foreach (LevelLoader.Pt point in PathStart)
                 {
                     Graphics.Animation.AnimatedEntity NodeStart = new Graphics.Animation.AnimatedEntity(@"Artwork\nodestart", 0.88f, true);
@@ -55,7 +55,7 @@ namespace GameMaterial.Screens
                     pathIndex++;
                 }
                 pathIndex = 0;
-                LevelLoader.Pt[]PathEnd = GameMaterial.LevelLoader.LevelLoader.LoadedLevel.Ends;
+                LevelLoader.Pt[]PathEnd = GameMaterial.LevelLoader.LevelLoader.LoadedLevel.Ends.ToArray();
                 foreach (LevelLoader.Pt point in PathEnd)
                 {
                     Graphics.Animation.AnimatedEntity NodeEnd = new Graphics.Animation.AnimatedEntity(@"Artwork\nodeend", 0.88f, true);
@@ -298,7 +298,7 @@ namespace GameMaterial.Screens
 
 		public override void Draw()
 		{
-			spritebatch.Begin(SpriteSortMode.FrontToBack,
+			spritebatch.Begin(SpriteSortMode.BackToFront,
                 BlendState.AlphaBlend,
                 null,
                 null,

@@ -6,14 +6,14 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 
-using Doodle_Defense.Graphics.Animation;
-using Doodle_Defense.Graphics.InputManager;
-using Doodle_Defense.Graphics.Display.Buttons;
+using Graphics.Animation;
+using Graphics.InputManager;
+using Graphics.Display.Buttons;
 
 
-using GameMaterial.WaveManager;
+using static GameMaterial.WaveManager;
 using GameMaterial.Entities.Towers;
-using Doodle_Defense.Graphics.Display;
+using Graphics.Display;
 using Doodle_Defense.GameMaterial;
 using GameMaterial;
 
@@ -572,9 +572,9 @@ namespace Doodle_Defense.GameMaterial.Index
         {
             if (SelectedTab == BookTabs.ENEMIES)
             {
-                if (pageNumber >= (int)Enemies.CALLME) // Base Case
+                if (pageNumber >= (int)Enemies.NEXTINLINE) // Base Case
                 {
-                    pageNumber = (int)Enemies.ARMORED_HARD;
+                    pageNumber = (int)Enemies.DIVIDING;
                 }
                 else if (pageNumber < (int)Enemies.NORMAL) // Base Case
                 {
@@ -588,7 +588,7 @@ namespace Doodle_Defense.GameMaterial.Index
                 Pages_Enemy[0].ChangeEnemyOnPage((Enemies)(pageNumber));
                 Pages_Enemy[0].SetPageVisiblity(true);
 
-                if (pageNumber + 1 < (int)Enemies.CALLME)
+                if (pageNumber + 1 < (int)Enemies.NEXTINLINE)
                 {
                     Pages_Enemy[1].ChangeEnemyOnPage((Enemies)(pageNumber + 1));
                     Pages_Enemy[1].SetPageVisiblity(true);

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-using Doodle_Defense.Graphics.Animation;
-using Doodle_Defense.Graphics;
-using Doodle_Defense.Graphics.Display;
+using Graphics.Animation;
+using Graphics;
+using Graphics.Display;
 
 namespace Doodle_Defense.GameMaterial.Index
 {

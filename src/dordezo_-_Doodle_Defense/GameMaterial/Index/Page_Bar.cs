@@ -5,10 +5,10 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 
-using Doodle_Defense.Graphics;
-using Doodle_Defense.Graphics.Animation;
-using Doodle_Defense.Graphics.InputManager;
-using Doodle_Defense.Graphics.Display;
+using Graphics;
+using Graphics.Animation;
+using Graphics.InputManager;
+using Graphics.Display;
 
 namespace Doodle_Defense.GameMaterial.Index
 {

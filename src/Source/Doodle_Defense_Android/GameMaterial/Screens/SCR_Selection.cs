@@ -6,17 +6,14 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Graphics.ScreenManager;
 using Graphics.Animation;
 using Graphics.Display;
-using Graphics.Assets;
 using Graphics.Display.Buttons;
 using Graphics.InputManager;
-using Graphics.ScreenManager.Display;
 using Graphics.ScreenManager.Resolution;
 using GameMaterial.LevelLoader;
 using GameMaterial.Levels;
@@ -282,7 +279,7 @@ namespace GameMaterial.Screens
                     }
                     else if (InputManager.IsReleased && !InputManager.InputResolved && !InputManager.IsMoving)
                     {
-                        foreach (Button B in WorldButtons)
+                        foreach (TextButton B in WorldButtons)
                         {
                             if (B.boundingBox.Contains(InputManager.touchLocation))
                             {

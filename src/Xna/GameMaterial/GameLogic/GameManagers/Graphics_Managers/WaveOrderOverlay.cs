@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using GameMaterial.Graphics;
-using GameMaterial.GameController;
-using GameMaterial.Text;
-using GameMaterial.Graphics.Animation;
-using GameMaterial.Graphics.Display;
+using Graphics.Animation;
+using Graphics.Display;
 
 namespace GameMaterial
 {

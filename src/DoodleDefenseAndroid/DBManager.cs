@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Net;
+
+namespace Doodle_Defense
+{
+    public partial class DBManager
+    {
+        #region Response Completed
+
+        /// <summary>
+        /// Ends the request, keeps the body of the answer (an error text when it failed),
+        /// frees the request lock and passes the answer on to the waiting callback.
+        /// </summary>
+        static void Response_Completed(IAsyncResult result)
+        {
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)result.AsyncState;
+
+                using (WebResponse response = request.EndGetResponse(result))
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    _LastMessageReceived = reader.ReadToEnd();
+                }
+            }
+            catch (Exception)
+            {
+                _LastMessageReceived = "Failed to connect to server";
+            }
+
+            _WasRequestMade = false;
+            ServerResponseReceived();
+        }
+
+        #endregion
+    }
+}
