@@ -2,9 +2,14 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Graphics.Animation;
+using Graphics.Display.Buttons;
 using Graphics.InputManager;
 using Graphics.ScreenManager;
 using Doodle_Defense;
@@ -36,6 +41,14 @@ namespace DoodleDefense.Tests
                 new Thread(WatchStart) { IsBackground = true }.Start();
                 var main = typeof(Game1).Assembly.EntryPoint;
                 main.Invoke(null, main.GetParameters().Length == 0 ? null : new object[] { new string[0] });
+                // the first title asks a player with no account to log in: skip, as a player does
+                Play.Frames(90);
+                if (Play.Screen == "USER")
+                {
+                    Play.Tap(720, 420);
+                    Play.Until("TITLE");
+                    Play.Frames(30);
+                }
                 started.Set();
                 foreach (Action action in work.GetConsumingEnumerable())
                 {
@@ -121,6 +134,47 @@ namespace DoodleDefense.Tests
             Touch(x, y, true);
             Touch(x, y, false);
         }
+
+        /// <summary>Taps the active screen's button of that ID.</summary>
+        public static void Tap(string buttonID)
+        {
+            List<AnimatedEntity> components = (List<AnimatedEntity>)typeof(Graphics.ScreenManager.Screen)
+                .GetField("ScreenComponents", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenManager.activeScreen);
+            Point center = components.OfType<Button>().First(b => b.ID == buttonID && b.Visible).boundingBox.Center;
+            Tap(center.X, center.Y);
+        }
+
+        /// <summary>From the title: Play, the level's button, Accept, and the level begins.</summary>
+        public static void StartLevel(string levelID)
+        {
+            Tap("INGAME");
+            Until("SELECTION");
+            Frames(60);
+            Tap(levelID);
+            Until("LEVELCONFIRMATION");
+            Frames(60);
+            Tap("Accept");
+            Until("INGAME", 3000);
+            Frames(60);
+        }
+
+        /// <summary>The phone's Back key, held for a frame: the Back button of the device's (virtual) game pad.</summary>
+        public static void Back()
+        {
+            SetBackKey(1);
+            Frames(1);
+            SetBackKey(0);
+        }
+
+        static void SetBackKey(byte down)
+        {
+            SDL_JoystickSetVirtualButton(SDL_JoystickFromInstanceID(0), 4, down);
+            SDL_GameControllerUpdate();
+        }
+
+        [DllImport("libSDL2-2.0.so.0")] static extern IntPtr SDL_JoystickFromInstanceID(int id);
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport("libSDL2-2.0.so.0")] static extern void SDL_GameControllerUpdate();
 
         static void Touch(int x, int y, bool down)
         {
