@@ -54,20 +54,25 @@ namespace Audio
             }
         }
 
-        public static void PlaySound(string name)
+        /// <summary>
+        /// Plays the named sound unless muted. Returns whether the sound started.
+        /// </summary>
+        public static bool PlaySound(string name)
         {
             SoundEffect sound;
             if (mute_SFX || !sounds.TryGetValue(name, out sound))
-                return;
+                return false;
 
             try
             {
                 SoundEffectInstance instance = sound.CreateInstance();
                 playingSounds.Add(instance);
                 instance.Play();
+                return true;
             }
             catch (Exception)
             {
+                return false;
             }
         }
     }

@@ -14,6 +14,8 @@ namespace Doodle_Defense
         /// </summary>
         static void Response_Completed(IAsyncResult result)
         {
+            bool failed = false;
+
             try
             {
                 HttpWebRequest request = (HttpWebRequest)result.AsyncState;
@@ -27,9 +29,22 @@ namespace Doodle_Defense
             catch (Exception)
             {
                 _LastMessageReceived = "Failed to connect to server";
+                failed = true;
             }
 
             _WasRequestMade = false;
+
+            if (failed && _LastRequest == LastRequest.GETHIGHSCORES)
+            {
+                //no score list came: the caller gets none, as when the request can not be made
+                _LastRequest = LastRequest.NONE;
+                if (GetHighscoresCallback != null)
+                {
+                    GetHighscoresCallback(null);
+                }
+                return;
+            }
+
             ServerResponseReceived();
         }
 

@@ -1,7 +1,9 @@
 // Stand-in for MonoGame's Android platform: AndroidGameActivity, Game.Activity, and the input of the game's view.
 // The left mouse button is the finger on the touch screen, fed to TouchPanel as the phone's touches are; the text
-// typed into the game's window goes to the view that has the soft keyboard; Escape is the phone's Back key.
+// typed into the game's window goes to the view that has the soft keyboard; Escape is the phone's Back key (the soft
+// keyboard's while it is up: it closes).
 using System;
+using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Android.Content;
@@ -60,10 +62,22 @@ namespace Microsoft.Xna.Framework
         [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
         [DllImport("libSDL2-2.0.so.0")] static extern IntPtr SDL_JoystickOpen(int index);
         [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport("libSDL2-2.0.so.0")] static extern void SDL_GameControllerUpdate();
         const int GameControllerType = 1, BackButton = 4;
+
+        // The finger and the Back key as the window's events tell them, as the phone's are: a tap or a key press that is
+        // over within one frame counts too
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int SDL_EventFilter(IntPtr userdata, IntPtr sdlEvent);
+        [DllImport("libSDL2-2.0.so.0")] static extern void SDL_AddEventWatch(SDL_EventFilter filter, IntPtr userdata);
+        const int KeyDownEvent = 0x300, MouseButtonDownEvent = 0x401, MouseButtonUpEvent = 0x402, LeftButton = 1, EscapeKey = 27;
+        static readonly SDL_EventFilter watch = Watch;
+        static readonly ConcurrentQueue<(bool Down, Point Position)> fingerEvents = new ConcurrentQueue<(bool Down, Point Position)>();
+        static bool backPressed;
 
         readonly Android.App.Activity activity;
         readonly IntPtr backKey;
+        readonly InputMethodManager keyboard;
+        bool backTakenByKeyboard;
         bool down;
         View touched;
 
@@ -72,29 +86,70 @@ namespace Microsoft.Xna.Framework
             this.activity = activity;
             // The pointer shows where the finger lands
             game.IsMouseVisible = true;
-            InputMethodManager keyboard = (InputMethodManager)activity.GetSystemService(Context.InputMethodService);
+            keyboard = (InputMethodManager)activity.GetSystemService(Context.InputMethodService);
             game.Window.TextInput += (sender, e) => keyboard.Served?.Type(e);
             backKey = SDL_JoystickOpen(SDL_JoystickAttachVirtual(GameControllerType, 6, 15, 0));
+            SDL_AddEventWatch(watch, IntPtr.Zero);
+        }
+
+        // SDL_MouseButtonEvent: type, timestamp, windowID, which, button (16), state, clicks, padding, x (20), y (24);
+        // SDL_KeyboardEvent: type, timestamp, windowID, state, repeat, padding, keysym: scancode (16), sym (20)
+        static int Watch(IntPtr userdata, IntPtr sdlEvent)
+        {
+            int type = Marshal.ReadInt32(sdlEvent);
+            if ((type == MouseButtonDownEvent || type == MouseButtonUpEvent) && Marshal.ReadByte(sdlEvent, 16) == LeftButton)
+            {
+                fingerEvents.Enqueue((type == MouseButtonDownEvent, new Point(Marshal.ReadInt32(sdlEvent, 20), Marshal.ReadInt32(sdlEvent, 24))));
+            }
+            else if (type == KeyDownEvent && Marshal.ReadInt32(sdlEvent, 20) == EscapeKey)
+            {
+                backPressed = true;
+            }
+            return 1;
         }
 
         public override void Update(GameTime gameTime)
         {
-            SDL_JoystickSetVirtualButton(backKey, BackButton, (byte)(Keyboard.GetState().IsKeyDown(Keys.Escape) ? 1 : 0));
-            MouseState mouse = Mouse.GetState();
-            bool wasDown = down;
-            down = mouse.LeftButton == ButtonState.Pressed;
-
-            if (down && !wasDown)
+            // Back while the soft keyboard is up is the keyboard's: it closes, the views it served stay, the game sees no Back
+            bool back = backPressed || Keyboard.GetState().IsKeyDown(Keys.Escape);
+            backPressed = false;
+            if (back && keyboard.Served != null)
             {
-                touched = activity.ContentParent.ChildAt(mouse.Position);
+                keyboard.Served = null;
+                backTakenByKeyboard = true;
+            }
+            backTakenByKeyboard &= back;
+            // set at once, as the game may run several frames before SDL's next look at its devices
+            SDL_JoystickSetVirtualButton(backKey, BackButton, (byte)(back && !backTakenByKeyboard ? 1 : 0));
+            SDL_GameControllerUpdate();
+            // The finger's presses and lifts, in order and one a frame so that the game sees each; held, it moves with the pointer
+            if (fingerEvents.TryDequeue(out (bool Down, Point Position) finger))
+            {
+                Touch(finger.Down, finger.Position);
+            }
+            else if (down && touched == null)
+            {
+                addEvent.Invoke(null, new object[] { 0, TouchLocationState.Moved, Mouse.GetState().Position.ToVector2() });
+            }
+        }
+
+        void Touch(bool press, Point position)
+        {
+            if (press == down)
+            {
+                return;
+            }
+            down = press;
+            if (press)
+            {
+                touched = activity.ContentParent.ChildAt(position);
             }
 
-            if (touched == null && (down || wasDown))
+            if (touched == null)
             {
-                TouchLocationState state = !down ? TouchLocationState.Released : wasDown ? TouchLocationState.Moved : TouchLocationState.Pressed;
-                addEvent.Invoke(null, new object[] { 0, state, mouse.Position.ToVector2() });
+                addEvent.Invoke(null, new object[] { 0, press ? TouchLocationState.Pressed : TouchLocationState.Released, position.ToVector2() });
             }
-            else if (touched != null && wasDown && !down)
+            else if (!press)
             {
                 touched.ClickListener?.OnClick(touched);
             }

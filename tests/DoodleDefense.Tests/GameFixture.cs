@@ -2,14 +2,23 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Android.Content;
+using Android.Views.InputMethods;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using GameMaterial.HighScores;
+using GameMaterial.Levels;
+using GameMaterial.Screens;
 using Graphics.Animation;
+using Graphics.Display;
 using Graphics.Display.Buttons;
+using Microsoft.Xna.Framework.Input.Touch;
 using Graphics.InputManager;
 using Graphics.ScreenManager;
 using Doodle_Defense;
@@ -114,6 +123,7 @@ namespace DoodleDefense.Tests
         {
             for (int i = 0; i < count; i++)
             {
+                SetTouches();
                 InputManager.ResetInputInfo();
                 ScreenManager.Update(frameTime);
             }
@@ -135,13 +145,41 @@ namespace DoodleDefense.Tests
             Touch(x, y, false);
         }
 
+        // the touches of this frame, and of the last one, as InputManager.Update keeps them
+        static void SetTouches(params TouchLocation[] touches)
+        {
+            InputManager.lastTouchCollection = InputManager.touchCollection;
+            InputManager.touchCollection = new TouchCollection(touches);
+        }
+
         /// <summary>Taps the active screen's button of that ID.</summary>
         public static void Tap(string buttonID)
         {
-            List<AnimatedEntity> components = (List<AnimatedEntity>)typeof(Graphics.ScreenManager.Screen)
-                .GetField("ScreenComponents", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenManager.activeScreen);
-            Point center = components.OfType<Button>().First(b => b.ID == buttonID && b.Visible).boundingBox.Center;
+            Point center = Shown.Buttons().First(b => b.ID == buttonID && b.Visible).boundingBox.Center;
             Tap(center.X, center.Y);
+        }
+
+        /// <summary>The soft keyboard, and the text field it serves (none while it is down).</summary>
+        public static InputMethodManager Keyboard => (InputMethodManager)Game.Activity.GetSystemService(Context.InputMethodService);
+
+        /// <summary>Once the soft keyboard serves a field: clears it, types the text a key at a time, then Enter.</summary>
+        public static void Type(string text)
+        {
+            for (int i = 0; i < 400 && Keyboard.Served == null; i++)
+            {
+                Frames(1);
+            }
+            Android.Widget.EditText field = Keyboard.Served;
+            Assert.NotNull(field);
+            for (int i = field.Text.Length; i > 0; i--)
+            {
+                field.Type(new TextInputEventArgs('\b', Keys.Back));
+            }
+            foreach (char c in text)
+            {
+                field.Type(new TextInputEventArgs(c));
+            }
+            field.Type(new TextInputEventArgs('\r', Keys.Enter));
         }
 
         /// <summary>From the title: Play, the level's button, Accept, and the level begins.</summary>
@@ -156,6 +194,58 @@ namespace DoodleDefense.Tests
             Tap("Accept");
             Until("INGAME", 3000);
             Frames(60);
+        }
+
+        /// <summary>From a level: Back pauses it, Main Menu leaves it for the title; false if either screen never came.</summary>
+        public static bool LeaveLevel()
+        {
+            Back();
+            bool paused = Until("PAUSE");
+            Frames(30);
+            Tap("MAINMENU");
+            bool left = Until("TITLE");
+            Frames(60);
+            return paused && left;
+        }
+
+        /// <summary>From the results: Main Menu to the level selection, Back to the title; false if either screen never came.</summary>
+        public static bool LeaveResults()
+        {
+            Tap("MAINMENU");
+            bool selection = Until("SELECTION");
+            Frames(60);
+            Back();
+            bool title = Until("TITLE");
+            Frames(60);
+            return selection && title;
+        }
+
+        /// <summary>From the title: runs the body in the user screen, then skips back to the title.</summary>
+        public static void InUserScreen(Action body)
+        {
+            Tap("USER");
+            Until("USER");
+            Frames(30);
+            try
+            {
+                body();
+            }
+            finally
+            {
+                if (Screen == "USER")
+                {
+                    Tap("Skip");
+                }
+                Until("TITLE");
+                Frames(30);
+            }
+        }
+
+        /// <summary>A star on level 1, as its tutorial gives, opens level 2 (KeptSaves puts the stars back).</summary>
+        public static void OpenLevel2()
+        {
+            SCR_Selection.StarProgress.Find(l => l.ID == "1").achievedStars = 1;
+            LevelProgression.totalStars++;
         }
 
         /// <summary>The phone's Back key, held for a frame: the Back button of the device's (virtual) game pad.</summary>
@@ -178,11 +268,133 @@ namespace DoodleDefense.Tests
 
         static void Touch(int x, int y, bool down)
         {
+            SetTouches(new TouchLocation(0, down ? TouchLocationState.Pressed : TouchLocationState.Released, new Vector2(x, y)));
             InputManager.touchLocation = new Point(x, y);
             InputManager.IsPressed = down;
             InputManager.IsReleased = !down;
             InputManager.InputResolved = false;
             ScreenManager.Update(frameTime);
+        }
+    }
+
+    /// <summary>What the player sees of the active screen, and what the game hands to the system.</summary>
+    static class Shown
+    {
+        /// <summary>The active screen's texts.</summary>
+        public static List<FloatingText> Texts() => Private<List<FloatingText>>("ScreenStrings");
+
+        /// <summary>The words of the active screen's texts.</summary>
+        public static List<string> Words() => Texts().Select(t => t.Text).ToList();
+
+        /// <summary>The active screen's sprites.</summary>
+        public static List<AnimatedEntity> Sprites() => Private<List<AnimatedEntity>>("ScreenComponents");
+
+        /// <summary>The active screen's buttons.</summary>
+        public static IEnumerable<Button> Buttons() => Sprites().OfType<Button>();
+
+        /// <summary>A screen by name, active or not.</summary>
+        public static Graphics.ScreenManager.Screen Screen(string name)
+        {
+            return ((List<Graphics.ScreenManager.Screen>)typeof(ScreenManager).GetField("Screens", BindingFlags.NonPublic | BindingFlags.Static)
+                .GetValue(null)).Single(s => s.name == name);
+        }
+
+        /// <summary>A private field of the active screen, of its own type or a base type.</summary>
+        public static T Private<T>(string field)
+        {
+            Graphics.ScreenManager.Screen screen = ScreenManager.activeScreen;
+            for (Type type = screen.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (info != null)
+                {
+                    return (T)info.GetValue(screen);
+                }
+            }
+        }
+
+        /// <summary>The intents the game starts while acting (the stand-in writes them to the console).</summary>
+        public static string Intents(Action act)
+        {
+            TextWriter console = Console.Out;
+            StringWriter written = new StringWriter();
+            Console.SetOut(written);
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return written.ToString();
+        }
+    }
+
+    /// <summary>A save file in the game's isolated storage, as bytes (null when there is none).</summary>
+    static class SaveFile
+    {
+        public static byte[] Read(string name)
+        {
+            using IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication();
+            if (!storage.FileExists(name))
+            {
+                return null;
+            }
+            using Stream file = storage.OpenFile(name, FileMode.Open);
+            MemoryStream bytes = new MemoryStream();
+            file.CopyTo(bytes);
+            return bytes.ToArray();
+        }
+
+        public static void Write(string name, byte[] bytes)
+        {
+            using IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication();
+            if (bytes == null)
+            {
+                if (storage.FileExists(name))
+                {
+                    storage.DeleteFile(name);
+                }
+                return;
+            }
+            using Stream file = storage.OpenFile(name, FileMode.Create);
+            file.Write(bytes);
+        }
+
+        /// <summary>A level's local high scores, best first, as the game reads them from its file.</summary>
+        public static List<ScoreData> Scores(string level)
+        {
+            HighScores store = HighScores.GetInstance();
+            Assert.True(store.OpenAndLoadFile());
+            List<ScoreData> scores = store.GetHSDataForMode(level);
+            store.CloseAndUnloadFile();
+            return scores;
+        }
+    }
+
+    /// <summary>Keeps the player's progress (its save and the stars the game holds) and high scores, and puts them back; the high scores start empty.</summary>
+    sealed class KeptSaves : IDisposable
+    {
+        const string Scores = "DDHighScores.xml";
+        readonly byte[] progress = SaveFile.Read(LevelProgression.fileLocation), scores = SaveFile.Read(Scores);
+        readonly int[] stars = SCR_Selection.StarProgress.Select(level => level.achievedStars).ToArray();
+        readonly int totalStars = LevelProgression.totalStars;
+
+        public KeptSaves()
+        {
+            SaveFile.Write(Scores, null);
+        }
+
+        public void Dispose()
+        {
+            SaveFile.Write(LevelProgression.fileLocation, progress);
+            SaveFile.Write(Scores, scores);
+            for (int i = 0; i < stars.Length; i++)
+            {
+                SCR_Selection.StarProgress[i].achievedStars = stars[i];
+            }
+            LevelProgression.totalStars = totalStars;
         }
     }
 }

@@ -17,6 +17,7 @@ namespace GameMaterial
 
         public void LoadData()
         {
+            Dictionary_Tower.Clear();
             IEnumerable<XElement> enumerable = from x in XDocument.Load(TitleContainer.OpenStream("Content\\Resources\\TowerDictionary.xml")).Document.Descendants(XName.Get("DTower"))
                 select x;
             XElement element = null;

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Graphics.Settings;
 
 namespace GameMaterial.Entities.Enemies
 {
@@ -25,26 +24,8 @@ namespace GameMaterial.Entities.Enemies
             SetPlayState(AnimationState.STOP);
             currentFrame = (int)Stage.LONE - (int)_stage; //Frame 2 is FULL
 
-            level = levelDiff;
-            //FULL: 9 + 6 per level, HALF: 6 + 4 per level, LONE: 3 + 2 per level
-            this.HP_Growth = 6 - (int)_stage * 2;
-            this.CUR_HP = 9 - (int)_stage * 3 + (levelDiff * this.HP_Growth);
-
-            this.CUR_HP = (int)((float)this.CUR_HP * GameSettings.GameDifficultyMultiplier);
-
-            this.MAX_HP = this.CUR_HP;
-            reward = 1;
-            speed = 1.75f + (int)_stage * 0.5f; //FULL: 1.75, HALF: 2.25, LONE: 2.75
-            curSpeed = speed;
-
-            if (_boss == true)
-            {
-                this.boss = _boss;
-                this.CUR_HP = this.MAX_HP = (int)((float)this.CUR_HP * 3.0f);
-                this.scale = this.scale * 1.5f;
-                this.reward = this.reward * 2;
-                this.curSpeed = this.speed *= 0.8f;
-            }
+            //FULL: 9 + 6 per level at 1.75, HALF: 6 + 4 per level at 2.25, LONE: 3 + 2 per level at 2.75
+            SetStats(levelDiff, 9 - (int)_stage * 3, 6 - (int)_stage * 2, 1, 1.75f + (int)_stage * 0.5f, _boss);
             this.position = _position;
         }
 

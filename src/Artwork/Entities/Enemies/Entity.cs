@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 using Graphics.Animation;
+using Graphics.Settings;
 using GameMaterial.Miscellaneous;
 
 namespace GameMaterial.Entities.Enemies
@@ -38,6 +39,32 @@ namespace GameMaterial.Entities.Enemies
             : base(_imageLoc, _iPr, _rPi, _frameDelay, _depth, true)
         {
             this.curColor = this.fullColor;
+        }
+
+        /// <summary>
+        /// Sets the stats of a kind for its level as Normal does: HP grows with the level and the difficulty; a boss is tougher, bigger, richer and slower
+        /// </summary>
+        protected void SetStats(int levelDiff, int _baseHP, int _HP_Growth, int _reward, float _speed, bool _boss)
+        {
+            level = levelDiff;
+            this.HP_Growth = _HP_Growth;
+            this.CUR_HP = _baseHP + (levelDiff * this.HP_Growth);
+
+            this.CUR_HP = (int)((float)this.CUR_HP * GameSettings.GameDifficultyMultiplier);
+
+            this.MAX_HP = this.CUR_HP;
+            reward = _reward;
+            speed = _speed;
+            curSpeed = speed;
+
+            if (_boss == true)
+            {
+                this.boss = _boss;
+                this.CUR_HP = this.MAX_HP = (int)((float)this.CUR_HP * 3.0f);
+                this.scale = this.scale * 1.5f;
+                this.reward = this.reward * 2;
+                this.curSpeed = this.speed *= 0.8f;
+            }
         }
 
         public override void Update()

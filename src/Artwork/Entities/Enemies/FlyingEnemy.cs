@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Graphics.Settings;
 
 namespace GameMaterial.Entities.Enemies
 {
@@ -13,26 +12,8 @@ namespace GameMaterial.Entities.Enemies
         public Flying(Vector2 _position, int levelDiff, bool _boss)
             : base("Artwork\\Enemies\\FLYING", 1, 1, 1, 0.5f)
         {
-            level = levelDiff;
             isFlying = true;
-            this.HP_Growth = 7;
-            this.CUR_HP = 6 + (levelDiff * this.HP_Growth);
-
-            this.CUR_HP = (int)((float)this.CUR_HP * GameSettings.GameDifficultyMultiplier);
-
-            this.MAX_HP = this.CUR_HP;
-            reward = 2;
-            speed = 2.0f;
-            curSpeed = speed;
-
-            if (_boss == true)
-            {
-                this.boss = _boss;
-                this.CUR_HP = this.MAX_HP = (int)((float)this.CUR_HP * 3.0f);
-                this.scale = this.scale * 1.5f;
-                this.reward = this.reward * 2;
-                this.curSpeed = this.speed *= 0.8f;
-            }
+            SetStats(levelDiff, 6, 7, 2, 2.0f, _boss);
             this.position = _position;
         }
     }

@@ -558,7 +558,7 @@ namespace GameMaterial.Screens
                     int ID = 0;
                     if (Int32.TryParse(LevelLoader.LoadedLevel.ID_NAME, out ID))
                     {
-                        int wID = (ID / 10) + 1;
+                        int wID = ((ID - 1) / 10) + 1;
                         Texts[(int)ETexts.TITLE].Text = string.Format("WORLD {0} - {1}: {2}", wID, ID, LevelLoader.LoadedLevel.Name);
                     }
                 }

@@ -172,7 +172,7 @@ namespace Doodle_Defense.GameMaterial.Screens
         {
             
             ft_errorMessage.Text = "";
-            if(_CanInteract)
+            if(_CanInteract || SS == ScreenStage.FADEIN)
             {
                 if (val > 0)
                 {

@@ -429,12 +429,14 @@ namespace Doodle_Defense.GameMaterial.Index
                         {
                             Pages_Enemy[0].SetPageVisiblity(true);
                             Pages_Enemy[1].SetPageVisiblity(true);
+                            ShowPageOnLeft(LeftPage_Enemies);
                             break;
                         }
                     case BookTabs.TOWERS:
                         {
                             Pages_Tower[0].SetPageVisiblity(true);
                             Pages_Tower[1].SetPageVisiblity(true);
+                            ShowPageOnLeft(LeftPage_Towers);
                             break;
                         }
                     default: break;
