@@ -199,16 +199,16 @@ namespace Doodle_Defense
                 try
                 {
                     List<string> data = new List<string>();
-                    data.Add("username=" + username);
+                    data.Add("username=" + Uri.EscapeDataString(username));
 
                     if (!string.IsNullOrEmpty(email))
                     {
-                        data.Add("&email=" + email);
+                        data.Add("&email=" + Uri.EscapeDataString(email));
                     }
 
                     if (!string.IsNullOrEmpty(deviceID))
                     {
-                        data.Add("&deviceid=" + deviceID);
+                        data.Add("&deviceid=" + Uri.EscapeDataString(deviceID));
                     }
 
                     string postData = string.Empty;
@@ -260,8 +260,8 @@ namespace Doodle_Defense
                 try
                 {
                     List<string> data = new List<string>();
-                    data.Add("username=" + username);
-                    data.Add("&password=" + password);
+                    data.Add("username=" + Uri.EscapeDataString(username));
+                    data.Add("&password=" + Uri.EscapeDataString(password));
 
                     string postData = string.Empty;
                     foreach (string val in data)
@@ -314,17 +314,17 @@ namespace Doodle_Defense
                 try
                 {
                     List<string> data = new List<string>();
-                    data.Add("username=" + username);
-                    data.Add("&password=" + password);
+                    data.Add("username=" + Uri.EscapeDataString(username));
+                    data.Add("&password=" + Uri.EscapeDataString(password));
 
                     if (!string.IsNullOrEmpty(email))
                     {
-                        data.Add("&email=" + email);
+                        data.Add("&email=" + Uri.EscapeDataString(email));
                     }
 
                     if (!string.IsNullOrEmpty(deviceID))
                     {
-                        data.Add("&deviceid=" + deviceID);
+                        data.Add("&deviceid=" + Uri.EscapeDataString(deviceID));
                     }
 
                     string postData = string.Empty;
@@ -393,7 +393,7 @@ namespace Doodle_Defense
 
                         //User information
                         dataset.Add("authentication=" + authentication);
-                        dataset.Add("&password=" + User.LoggedInUser.Password);
+                        dataset.Add("&password=" + password);
                         dataset.Add("&playerid=" + User.LoggedInUser.ID);
                         dataset.Add("&levelID=" + levelID);
 

@@ -627,6 +627,7 @@ namespace GameMaterial.Screens
                         if (HighScores.HighScores.GetInstance().OpenAndLoadFile())
                         {
                             scores = HighScores.HighScores.GetInstance().GetHSDataForMode(SCR_Selection.SelectedLevelID.ToString());
+                            HighScores.HighScores.GetInstance().CloseAndUnloadFile();
                         }
 
                         if (scores != null && scores.Count != 0)
@@ -746,7 +747,7 @@ namespace GameMaterial.Screens
 
                             HighScores.HighScores.GetInstance().CloseAndUnloadFile();
                         }
-                        else
+                        else if (!hsIsTopScore)
                         {
                             DoneUploadingHighScore(true);
                         }

@@ -114,7 +114,7 @@ namespace ScoreServer
                 case "/highscoremanagement/postnewhighscore.aspx":
                     int.TryParse(get("playerid"), out int id);
                     user = users.Find(u => u.ID == id);
-                    // As the client computes them: authentication = Hash(Hash(raw) + id), password = raw.
+                    // As the client computes them: authentication = Hash(Hash(raw) + id), password = Hash(raw).
                     if (user == null || get("authentication") != Hash(user.Hash + user.ID) || (password.Length == 32 ? password : Hash(password)) != user.Hash)
                     {
                         return "Authentication failed";

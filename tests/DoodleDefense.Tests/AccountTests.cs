@@ -53,6 +53,18 @@ namespace DoodleDefense.Tests
         }
 
         [Fact]
+        public void APasswordWithTheURLsOwnSignsLogsIn()
+        {
+            server.CreateUser("Signs", "a&b#c+d");
+            InUserScreen(() =>
+            {
+                Submit("Login", "Signs", "a&b#c+d");
+                Assert.True(Online.Wait(() => Play.Screen == "TITLE"), Message);
+                Assert.Equal("Signs", User.LoggedInUser.UserName);
+            });
+        }
+
+        [Fact]
         public void AnAccountLogsInWithItsPasswordAndTheSavedOneByItself()
         {
             server.CreateUser("Returner", "secret1");

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Doodle_Defense;
 using GameMaterial.HighScores;
+using Graphics.ScreenManager;
 using Xunit;
 
 namespace DoodleDefense.Tests
@@ -60,6 +61,9 @@ namespace DoodleDefense.Tests
                 Add("1", 500, 900, 4000, 40, 30);
                 Add("1", 730, 600, 3000, 30, 20);
                 Add("SURVIVAL", 2000);
+                // its content unloaded and loaded again leaves one table, not two
+                ScreenManager.UnLoadScreen("HIGHSCORES");
+                ScreenManager.LoadScreensContent("HIGHSCORES");
                 Play.Tap("HIGHSCORES");
                 Play.Until("HIGHSCORES");
                 Play.Frames(60);

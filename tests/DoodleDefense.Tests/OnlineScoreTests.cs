@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Doodle_Defense;
 using Doodle_Defense.GameMaterial;
@@ -64,6 +68,42 @@ namespace DoodleDefense.Tests
                         Play.Until("TITLE", 120);
                     }
                     Play.Frames(60);
+                }
+            });
+        }
+
+        [Fact]
+        public void APostedScoreCarriesThePasswordsHashNotThePassword()
+        {
+            game.Run(() =>
+            {
+                IWebProxy proxy = WebRequest.DefaultWebProxy;
+                TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+                try
+                {
+                    User.LoggedInUser = new User { ID = 7, UserName = "Scorer", Password = "secret1" };
+                    ManualResetEventSlim posted = new ManualResetEventSlim();
+                    Assert.True(DBManager.DBProcessNewHighScore(new ScoreData("Scorer", 100, 0, 0, 0, 0, -1, 0), "1", (connected, best) => posted.Set()));
+                    string request;
+                    System.Threading.Tasks.Task<TcpClient> accepted = listener.AcceptTcpClientAsync();
+                    Assert.True(accepted.Wait(TimeSpan.FromSeconds(20)), "the request");
+                    using (TcpClient client = accepted.Result)
+                    using (NetworkStream stream = client.GetStream())
+                    {
+                        request = new StreamReader(stream).ReadLine();
+                        stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 4\r\nConnection: close\r\n\r\ntrue"));
+                    }
+                    Assert.True(posted.Wait(TimeSpan.FromSeconds(20)));
+                    Assert.DoesNotContain("secret1", request);
+                    Assert.Contains("&password=" + MiscHelper.CalculateMD5Hash("secret1") + "&", request);
+                }
+                finally
+                {
+                    User.LoggedInUser = null;
+                    listener.Stop();
+                    WebRequest.DefaultWebProxy = proxy;
                 }
             });
         }

@@ -33,6 +33,8 @@ namespace DoodleDefense.Tests
                     GameSettings.ChangeDifficulty(difficulty == 2 ? 1 : 2);
                     GameSettings.ChangeWasRated(!rated);
                     GameSettings.SetLastKnownUser("Doodler", "secret", true);
+                    // a longer list saved before is overwritten whole
+                    LevelProgression.SaveLevelProgression(new List<LevelProgression> { new LevelProgression("1", 0, 3), new LevelProgression("2", 1, 5), new LevelProgression("3", 2, 0) });
                     LevelProgression.SaveLevelProgression(new List<LevelProgression> { new LevelProgression("1", 0, 3), new LevelProgression("2", 1, 5) });
 
                     // forgotten in memory, as a new run has not read them yet; then read as the start reads them

@@ -46,7 +46,7 @@ namespace GameMaterial.Levels
             {
                 using (IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    using (IsolatedStorageFileStream isfs = new IsolatedStorageFileStream(fileLocation, FileMode.OpenOrCreate, FileAccess.ReadWrite, isf))
+                    using (IsolatedStorageFileStream isfs = new IsolatedStorageFileStream(fileLocation, FileMode.Create, FileAccess.ReadWrite, isf))
                     {
                         XmlSerializer serializer = new XmlSerializer(lp.GetType());
                         serializer.Serialize(isfs, lp);

@@ -4,6 +4,7 @@ namespace GameMaterial
     using Microsoft.Xna.Framework;
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
     using System.Xml.Linq;
     
@@ -18,7 +19,8 @@ namespace GameMaterial
         public void LoadData()
         {
             Dictionary_Tower.Clear();
-            IEnumerable<XElement> enumerable = from x in XDocument.Load(TitleContainer.OpenStream("Content\\Resources\\TowerDictionary.xml")).Document.Descendants(XName.Get("DTower"))
+            using Stream towerStream = TitleContainer.OpenStream("Content\\Resources\\TowerDictionary.xml");
+            IEnumerable<XElement> enumerable = from x in XDocument.Load(towerStream).Document.Descendants(XName.Get("DTower"))
                 select x;
             XElement element = null;
             foreach (XElement element2 in enumerable)

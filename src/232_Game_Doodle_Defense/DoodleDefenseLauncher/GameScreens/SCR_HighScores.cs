@@ -195,6 +195,7 @@ namespace GameMaterial.Screens
                 && toggleBtn != null) {
                 _CurrentToggleType = type;
                 LoadUpLevel(_LastLoadedLevel);
+                GameMaterial.HighScores.HighScores.GetInstance().CloseAndUnloadFile();    //We will unload the file now.
             }
             if (_CurrentToggleType == TOGGLE_TYPES.LOCAL_ONLY) {
                 toggleBtn.SetSequenceCycle(2, Graphics.Display.Buttons.Button.ButtonState.UNPRESSED);
@@ -209,44 +210,44 @@ namespace GameMaterial.Screens
         public override void UnloadScreenContent()
         {
             IsLoaded = false;
-            background = null;
-            highScore_TableBackdrop = null;
             //Make both items available for GC.
             ScreenComponents.Remove(background);
             ScreenComponents.Remove(highScore_TableBackdrop);
+            background = null;
+            highScore_TableBackdrop = null;
             for (int i = 0; i < ScoresPerPage; i++)
             {
-                highScoreArray_Name[i] = null;
-                highScoreArray_Rank[i] = null;
-                highScoreArray_Score[i] = null;
                 ScreenStrings.Remove(highScoreArray_Rank[i]);
                 ScreenStrings.Remove(highScoreArray_Score[i]);
                 ScreenStrings.Remove(highScoreArray_Name[i]);
+                highScoreArray_Name[i] = null;
+                highScoreArray_Rank[i] = null;
+                highScoreArray_Score[i] = null;
             }
-            ft_LevelName = null;
             ScreenStrings.Remove(ft_LevelName);
+            ft_LevelName = null;
 
             //Make the Left/Right buttons invalid
-            leftBtn = null;
-            rightBtn = null;
             ScreenComponents.Remove(leftBtn);
             ScreenComponents.Remove(rightBtn);
+            leftBtn = null;
+            rightBtn = null;
 
             //Vertical up/down buttons
-            upBtn = null; downBtn = null; toggleBtn = null;
             ScreenComponents.Remove(upBtn);
             ScreenComponents.Remove(downBtn);
             ScreenComponents.Remove(toggleBtn);
+            upBtn = null; downBtn = null; toggleBtn = null;
 
             //Final things in Screen.
-            ft_Top_Time = null;
-            ft_Top_DMG = null;
-            ft_Top_DPS = null;
-            ft_Top_Path = null;
             ScreenStrings.Remove(ft_Top_Time);
             ScreenStrings.Remove(ft_Top_DMG);
             ScreenStrings.Remove(ft_Top_DPS);
             ScreenStrings.Remove(ft_Top_Path);
+            ft_Top_Time = null;
+            ft_Top_DMG = null;
+            ft_Top_DPS = null;
+            ft_Top_Path = null;
 
             buttons.Clear();
             buttons = null;
@@ -270,6 +271,7 @@ namespace GameMaterial.Screens
                         if (!GameMaterial.HighScores.HighScores.GetInstance().OpenAndLoadFile())
                         {
                             SS = ScreenStage.EXIT;
+                            break;
                         }
                         if (GameMaterial.HighScores.HighScores.GetInstance().GetAllHSData() != null
                             && GameMaterial.HighScores.HighScores.GetInstance().GetAllHSData().Count != 0)
@@ -657,6 +659,7 @@ namespace GameMaterial.Screens
                     _TopIndexNumber = 0;
                 }
                 if (shouldLoad) LoadUpLevel(_LastLoadedLevel);
+                GameMaterial.HighScores.HighScores.GetInstance().CloseAndUnloadFile();    //We will unload the file now.
             }
             else {
                 _TopIndexNumber = 0;

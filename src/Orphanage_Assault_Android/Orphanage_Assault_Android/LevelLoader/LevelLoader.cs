@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 using System.Xml.Linq;
 using System.Xml.Schema;
@@ -22,7 +23,8 @@ namespace GameMaterial.LevelLoader
             {
                 try
                 {
-                    XDocument.Load(TitleContainer.OpenStream("Content\\Resources\\LevelDictionary" + counter.ToString() + ".xml"));
+                    using Stream levelStream = TitleContainer.OpenStream("Content\\Resources\\LevelDictionary" + counter.ToString() + ".xml");
+                    XDocument.Load(levelStream);
                     counter++;
                     stop = false;
                 }
@@ -39,7 +41,8 @@ namespace GameMaterial.LevelLoader
 
         public List<string> GetExtraModes()
         {
-            var XMLLevels = XDocument.Load(TitleContainer.OpenStream("Content\\Resources\\LevelDictionary.xml")).Document.Descendants(XName.Get("Level"));
+            using Stream levelStream = TitleContainer.OpenStream("Content\\Resources\\LevelDictionary.xml");
+            var XMLLevels = XDocument.Load(levelStream).Document.Descendants(XName.Get("Level"));
 
             List<string> extraModes = new List<string>();
 
@@ -66,7 +69,8 @@ namespace GameMaterial.LevelLoader
             {
                 fileID = "";
             }
-            var XMLLevels = XDocument.Load(TitleContainer.OpenStream("Content\\Resources\\LevelDictionary" + fileID + ".xml")).Document.Descendants(XName.Get("Level"));
+            using Stream levelStream = TitleContainer.OpenStream("Content\\Resources\\LevelDictionary" + fileID + ".xml");
+            var XMLLevels = XDocument.Load(levelStream).Document.Descendants(XName.Get("Level"));
 
             XElement ele = null;
             XElement waveEle = null;
@@ -191,7 +195,8 @@ namespace GameMaterial.LevelLoader
             {
                 fileID = "";
             }
-            var XMLLevels = XDocument.Load(TitleContainer.OpenStream("Content\\Resources\\LevelDictionary" + fileID + ".xml")).Document.Descendants(XName.Get("Level"));
+            using Stream levelStream = TitleContainer.OpenStream("Content\\Resources\\LevelDictionary" + fileID + ".xml");
+            var XMLLevels = XDocument.Load(levelStream).Document.Descendants(XName.Get("Level"));
 
             foreach (XElement e in XMLLevels)
                 if (e.Attribute(XName.Get("ID")).Value == ID)
