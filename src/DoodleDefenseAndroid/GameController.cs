@@ -262,7 +262,7 @@ namespace GameMaterial
                                         #endregion
 
                                         #region Taking the GOLD value
-                                        if (highlight.lastTower != null && highlight.lastTower.type == Tower.TowerType.WALL)
+                                        if (button.type == Tower.TowerType.WALL)
                                         {
                                             if (Gold < dTower.stats.cost) { return; }
                                             Gold -= dTower.stats.cost;

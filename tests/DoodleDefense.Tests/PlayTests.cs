@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using GameMaterial;
+using GameMaterial.Entities;
 using GameMaterial.Entities.Enemies;
 using GameMaterial.Entities.Towers;
 using GameMaterial.LevelLoader;
@@ -89,6 +90,72 @@ namespace DoodleDefense.Tests
                 Assert.False(TowerMenu.isOpen);
                 Assert.True(Pathing.nodeGrid[1, 6].open);
                 Assert.Equal(gold - 6 * 3, Statistics.gold);
+            });
+        }
+
+        [Fact]
+        public void ATowerPlacedAfterAWallPaysItsRepetitionCharge()
+        {
+            PlaySurvival(() =>
+            {
+                int gold = Statistics.gold;
+                Node(4, 0);
+                Play.Tap("0"); // an arrow tower
+                Play.Tap("EXIT");
+                Node(4, 2);
+                Play.Tap("4"); // a wall
+                Node(4, 4);
+                Play.Tap("0"); // a second arrow tower
+                Assert.Equal(gold - 10 - 3 - (10 + 5), Statistics.gold);
+            });
+        }
+
+        [Fact]
+        public void AHighlightMovedOntoATowerIsNoLongerValid()
+        {
+            game.Run(() =>
+            {
+                GridHighlight highlight = new GridHighlight();
+                highlight.SetValidTo(true, false); // an empty tile
+                highlight.SetValidTo(true, true); // then one holding a tower
+                Assert.False(highlight.isValid);
+            });
+        }
+
+        [Fact]
+        public void APointBeyondTheGridFindsTheDefaultPathFromItsNearestCell()
+        {
+            game.Run(() =>
+            {
+                Pathing path = new Pathing(50, new Point(76, 26), 14, 7, new Point(0, 6), new Point(13, 0));
+                Point corner = path.FindClosestDefaultPath(Pathing.nodeGrid[13, 6].pos.ToVector2());
+                Assert.Equal(corner, path.FindClosestDefaultPath(new Vector2(790, 470)));
+            });
+        }
+
+        [Fact]
+        public void InfinitePlayGoesOnPastALevelsOnlyWave()
+        {
+            game.Run(() =>
+            {
+                Level level = LevelLoader.LoadedLevel;
+                LevelLoader.LoadedLevel = new Level("ONE", 1, new List<Wave> { new Wave(WaveManager.Enemies.NORMAL, 1, 0, false) });
+                try
+                {
+                    WaveManager waves = new WaveManager(120, new List<Pt> { new Pt(0, 3) }, new List<Pt> { new Pt(13, 3) });
+                    waves.ReInitializeWaveData(true, 0, 0);
+                    waves.AddNewWave(1, WaveManager.Enemies.NORMAL, 0, false);
+                    for (int i = 0; i < 600 && waves.listOfActiveEnemies.Count < 2; i++)
+                    {
+                        waves.Update();
+                    }
+                    Assert.Equal(2, waves.listOfActiveEnemies.Count);
+                    Assert.False(waves.IsWaveManagerComplete());
+                }
+                finally
+                {
+                    LevelLoader.LoadedLevel = level;
+                }
             });
         }
 

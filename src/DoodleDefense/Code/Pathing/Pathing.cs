@@ -414,8 +414,12 @@ namespace Path_Finding
             _vt.Y = (int)(_vt.Y - Pathing.nodeCollision[0, 0].Y) / nodeSize;
             if (_vt.X < 0)
                 _vt.X = 0;
-            if (_vt.X > gridWidth)
-                _vt.X = gridWidth;
+            if (_vt.X > gridWidth - 1)
+                _vt.X = gridWidth - 1;
+            if (_vt.Y < 0)
+                _vt.Y = 0;
+            if (_vt.Y > gridHeight - 1)
+                _vt.Y = gridHeight - 1;
             return new Point((int)_vt.X, (int)_vt.Y); 
         }
 

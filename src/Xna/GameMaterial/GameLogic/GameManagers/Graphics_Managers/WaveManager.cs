@@ -242,7 +242,7 @@ namespace GameMaterial
                             waveStage = WaveStages.SPAWNINGUNITS;
                             Audio.SoundManager.PlaySound("WaveStart");
 
-                            if (waves.Count - 1 <= 0) { TimeBeforeNextWave = 0; }
+                            if (waves.Count - 1 <= 0 && WaveCount != -1) { TimeBeforeNextWave = 0; }
                             else
                                 TimeBeforeNextWave = timeBetweenWaves + (int)(timeBetweenUnits / (float)waves[0].enemies[0].speed * (waves[0].enemies.Count() - 1));
                             canSkipToNextWave = false;
@@ -294,7 +294,7 @@ namespace GameMaterial
                             if (currentUnitNum++ >= waves[0].count - 1)
                             {
                                 currentUnitNum = 0;
-                                if (waves.Count - 1 <= 0)
+                                if (waves.Count - 1 <= 0 && WaveCount != -1)
                                 {
                                     TimeBeforeNextWave = 0;
                                     waveStage = WaveStages.FINISHING;

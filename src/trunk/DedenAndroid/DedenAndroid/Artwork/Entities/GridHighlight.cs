@@ -46,7 +46,7 @@ namespace GameMaterial.Entities
             if ((valid == true) && (_containsTower == true))
             {
                 this.curColor = Color.Transparent;
-                valid = false;
+                this.isValid = false;
                 this.towerSelected = true;
             }
             else
