@@ -375,7 +375,7 @@ namespace Path_Finding
             if (start.Y >= gridHeight)
                 start.Y = gridHeight - 1;
             if (!nodeGrid[start.X, start.Y].open)
-                FindNextClosestNode(start);
+                start = FindNextClosestNode(start);
 
 
             SetStartingNode(start.X, start.Y);
@@ -434,12 +434,13 @@ namespace Path_Finding
 
             // set so path points are 0 - gridWidth
             FindPath(new Point(0, 6), new Point(13, 0), true, false, false);
-            for (int i = 0; i < path.Count; i++)
+            List<Point> gridPath = new List<Point>(path);
+            for (int i = 0; i < gridPath.Count; i++)
             {
-                path[i] = ConvertToGridCoor(path[i]);                
+                gridPath[i] = ConvertToGridCoor(gridPath[i]);                
             }
             
-            foreach (Point pt in path)
+            foreach (Point pt in gridPath)
             {
                 if ((Math.Abs(pt.X - result.X) + Math.Abs(pt.Y - result.Y)) < currentLowest)
                 {

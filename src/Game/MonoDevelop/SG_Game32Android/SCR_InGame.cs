@@ -139,7 +139,7 @@ namespace GameMaterial.Screens
                             gameController.IsGameComplete())
                         {
                             SS = ScreenStage.FADEOUT;
-                            if (Miscellaneous.Statistics.lives > 0) { Audio.SoundManager.PlaySound("Victory"); }
+                            if (!gameController.shouldBeRestarted && Miscellaneous.Statistics.lives > 0) { Audio.SoundManager.PlaySound("Victory"); }
                         }
                         GamePadState gamePadState = GamePad.GetState(PlayerIndex.One);
                         GamePadButtons gamePadButton = gamePadState.Buttons;

@@ -259,12 +259,13 @@ namespace GameMaterial.Screens
                 TowerLocations = new Vector2[14, 7];
                 for (int x = 0; x < 14; x++)
                 {
+                    tempLocation.Y = TowerTopLeftcorner.Y;
                     for (int y = 0; y < 7; y++)
                     {
                         TowerLocations[x, y] = tempLocation;
-                        tempLocation.X += TowerSpacing.X;
+                        tempLocation.Y += TowerSpacing.Y;
                     }
-                    tempLocation.Y += TowerSpacing.Y;
+                    tempLocation.X += TowerSpacing.X;
                 }
                 #endregion
 

@@ -14,7 +14,8 @@ namespace Doodle_Defense.GameMaterial.Physics
 
         public void SetSpeed(float speed)
         {
-            velocity *= speed / velocity.Length();// Normalize and times speed
+            if (velocity != Vector2.Zero)
+                velocity *= speed / velocity.Length();// Normalize and times speed
         }
 
         public override void Update()

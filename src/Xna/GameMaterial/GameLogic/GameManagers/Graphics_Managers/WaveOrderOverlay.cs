@@ -67,7 +67,7 @@ namespace GameMaterial
         }
         public void SetUpWaveOrder(List<Wave> waves)
         {
-            for (int c = 0; c < 5; c++)
+            for (int c = 0; c < 5 && c < waves.Count; c++)
             {
                 if (waves[c].type == WaveManager.Enemies.DIVIDING)
                     upcomingA[c].ChangeSprite("Artwork\\Enemies\\" + WaveManager.Enemies.DIVIDING, 1, 3, 1, 0.205f, true);
