@@ -299,6 +299,7 @@ namespace Graphics.Animation
             if( sequences[ 0 ].name == "SPRITE_SHEET" && sequences.Count > 1 )
             {
                sequences.RemoveAt( 0 );
+               this.sequenceCount--;
 
                // set the current sequence to the first one - then we know for sure it is there
                curSequence = sequences[ 0 ];
@@ -348,6 +349,7 @@ namespace Graphics.Animation
       public void ChangeSprite( string _imageLocation, int _imagesPerRow, int _rowsPerImage, int _frameDelay, float _depth, bool _setOriginToHalf )
       {
          frameDelay  = _frameDelay;
+         depth       = _depth;
 
          // last thing to do
          LoadAnimation( _imageLocation, _imagesPerRow, _rowsPerImage );

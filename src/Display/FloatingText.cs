@@ -23,6 +23,8 @@ namespace Graphics.Display
       public Rectangle boundingBox;
       public float scale;
       public bool scaleToFit;
+      private float givenScale;     // the scale asked for, before any decrease to fit
+      private float formattedScale; // the scale the last format left
 
 
 
@@ -96,6 +98,13 @@ namespace Graphics.Display
          position.X = boundingBox.X;
          position.Y = boundingBox.Y;
 
+         // a scale decreased to fit a longer text goes back to the one asked for, unless it was set since
+         if( this.scale != formattedScale )
+         {
+            givenScale = this.scale;
+         }
+         this.scale = givenScale;
+
          length = font.MeasureString( text ) * this.scale;
 
          // if text cannot fit in the bounding box, decrease the scale
@@ -130,6 +139,7 @@ namespace Graphics.Display
             // reformat the length
             length = _textMeasurements * this.scale;
          }
+         formattedScale = this.scale;
 
 
          // 0 - left aligned, 1 - middle aligned, 2 - right aligned
@@ -148,7 +158,7 @@ namespace Graphics.Display
 
          else
          {
-            offset.X = -2 - length.X;
+            offset.X = boundingBox.Width - 2 - length.X;
             offset.Y = 2;
          }
       }

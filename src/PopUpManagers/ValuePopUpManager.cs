@@ -112,7 +112,7 @@ namespace GameMaterial.Text_Pop_Up
             {
                 return false;
             }
-            bool stopCalculating = false; 
+            bool stopCalculating = true; 
             if (ListOfActivePopUps.Count >= 1)
             {
                 foreach (ValuePopUp element in ListOfActivePopUps)

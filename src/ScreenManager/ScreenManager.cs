@@ -134,8 +134,8 @@ namespace Graphics.ScreenManager
       public static void UnMinimize()
       {
          // enable and activate the main screen
-         activeScreen.Visible = true;
-         activeScreen.Enabled = true;
+         backgroundScreen.Visible = true;
+         backgroundScreen.Enabled = true;
 
 
          // set the current screen to the main screen

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Doodle_Defense.GameMaterial.Index;
 using Graphics.Animation;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
@@ -28,6 +29,9 @@ namespace DoodleDefense.Tests
             {
                 Assert.Same(Art(art(page)), page.Images[0].texture);
                 Assert.True(page.Images[0].scale2D.X >= 1 && page.Images[0].scale2D.Y >= 1, art(page) + " is drawn too small");
+                // the image fills its 70 pixel square, and the name stands 10 pixels to its right
+                Assert.Equal(new Vector2(70, 70), new Vector2(page.Images[0].boundingBox.Width, page.Images[0].boundingBox.Height) * page.Images[0].scale2D);
+                Assert.Equal(page.Images[0].position.X + 80, page.Texts[0].boundingBox.X);
                 Assert.All(page.Images.OfType<Page_Bar>().Where(bar => bar.Visible), bar => Assert.NotEmpty(bar.Text.Text));
             }
             return string.Join(" | ", pages.Select(page => page.Texts[0].Text));
@@ -77,6 +81,17 @@ namespace DoodleDefense.Tests
                 Play.Back();
                 Assert.True(Play.Until("TITLE"));
                 Play.Frames(60);
+            });
+        }
+
+        [Fact]
+        public void AChangedSpriteIsDrawnAtItsNewDepth()
+        {
+            game.Run(() =>
+            {
+                AnimatedEntity logo = new AnimatedEntity(@"Artwork\Enemies\NORMAL", 0.4f);
+                logo.ChangeSprite(@"Artwork\Enemies\SPEED", 1, 1, 0, 0.3f);
+                Assert.Equal(0.3f, logo.depth);
             });
         }
     }

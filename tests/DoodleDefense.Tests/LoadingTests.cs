@@ -1,7 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Doodle_Defense;
 using DoodleDefenseAndroid.Ads;
+using Graphics;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace DoodleDefense.Tests
@@ -47,6 +51,29 @@ namespace DoodleDefense.Tests
                     Play.Frames(60);
                     Play.LeaveLevel();
                 }
+            });
+        }
+
+        // the graphics resources that the device holds and that are not disposed
+        static List<GraphicsResource> Held()
+        {
+            GraphicsDevice device = Game1._instance.GraphicsDevice;
+            FieldInfo field = typeof(GraphicsDevice).GetField("_resources", BindingFlags.NonPublic | BindingFlags.Instance);
+            lock (field.GetValue(device))
+            {
+                return ((List<WeakReference>)field.GetValue(device)).Select(r => r.Target as GraphicsResource).Where(r => r != null && !r.IsDisposed).ToList();
+            }
+        }
+
+        [Fact]
+        public void ALoadedTextureKeepsOnlyItsDrawnCopy()
+        {
+            game.Run(() =>
+            {
+                List<GraphicsResource> before = Held();
+                Texture2D texture = AssetLoader.LoadTextureStream(@"Artwork\Enemies\NORMAL");
+                Assert.Equal(new GraphicsResource[] { texture }, Held().Except(before));
+                texture.Dispose();
             });
         }
     }

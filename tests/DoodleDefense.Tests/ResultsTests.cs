@@ -1,8 +1,12 @@
 using System;
 using System.Linq;
+using Doodle_Defense;
 using GameMaterial.HighScores;
 using GameMaterial.Levels;
 using GameMaterial.Miscellaneous;
+using GameMaterial.Text_Pop_Up;
+using Graphics.Display;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace DoodleDefense.Tests
@@ -88,6 +92,31 @@ namespace DoodleDefense.Tests
 
                     Assert.True(Play.LeaveResults());
                 }
+            });
+        }
+
+        [Fact]
+        public void APopUpThatDoesNotCountUpHoldsNoBonus()
+        {
+            game.Run(() =>
+            {
+                ValuePopUpManager popUps = new ValuePopUpManager();
+                popUps.LoadContent();
+                popUps.CreateNewPopUp(new Rectangle(200, 100, 100, 20), 50, 30, Color.Black, true, false, false);
+                Assert.False(popUps.hasUpdatingPopUp());
+            });
+        }
+
+        [Fact]
+        public void AShortTextAfterALongOneIsShownAtItsOwnScale()
+        {
+            game.Run(() =>
+            {
+                FloatingText score = new FloatingText(FloatingText.Alignment.MIDDLE, new Rectangle(200, 100, 60, 20), Game1.font_Sketch, Color.Black, 0f, 1.2f);
+                score.Text = "1234567890123";
+                Assert.True(score.scale < 1.2f);
+                score.Text = "730";
+                Assert.Equal(1.2f, score.scale);
             });
         }
     }

@@ -1,6 +1,8 @@
 using System.Linq;
+using Doodle_Defense;
 using GameMaterial;
 using GameMaterial.Training;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace DoodleDefense.Tests
@@ -69,6 +71,19 @@ namespace DoodleDefense.Tests
                 Build(1, 3, 0, 3);
                 Assert.Contains("Smashing!", PlayAndRead());
                 Assert.True(Play.LeaveLevel());
+            });
+        }
+
+        [Fact]
+        public void TheTextAfterANewBoxMarkerStartsTheNextPage()
+        {
+            game.Run(() =>
+            {
+                DialogueBox box = new DialogueBox(Game1.font_Sketch);
+                box.CreateNewDialogueBox(Vector2.Zero, "Let's start by creating a tower. NEWBOX To create a tower.");
+                Assert.Equal("Let's start by creating a tower.", box.TextDisplay.Text.Replace('\n', ' ').Trim());
+                Assert.True(box.ShowNextText());
+                Assert.Equal("To create a tower.", box.TextDisplay.Text.Replace('\n', ' ').Trim());
             });
         }
 

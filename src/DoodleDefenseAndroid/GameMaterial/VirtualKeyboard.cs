@@ -150,6 +150,12 @@ namespace DoodleDefenseAndroid.GameMaterial
                 softKeyListener = null;
             }
 
+            if (closeListener != null)
+            {
+                closeListener.Dispose();
+                closeListener = null;
+            }
+
             setcallback = null;
         }
 

@@ -68,6 +68,10 @@ namespace Graphics
             // Graphics device back to target of the screen
             Game1._instance.GraphicsDevice.SetRenderTarget(null);
 
+            // only the render target is kept
+            result.Dispose();
+            spritebatch.Dispose();
+
             return renderTarget;
         }
         public static void LoadGamePreferences()

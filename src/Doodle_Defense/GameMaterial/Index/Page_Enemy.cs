@@ -57,7 +57,7 @@ namespace Doodle_Defense.GameMaterial.Index
             Image_Logo = new AnimatedEntity("Artwork\\Enemies\\NORMAL", depth);
             Image_Logo.origin = Vector2.Zero;
             Image_Logo.position = position + new Vector2(10, 10);
-            Image_Logo.scale2D = new Vector2(70 / Image_Logo.boundingBox.Width, 70 / Image_Logo.boundingBox.Height);
+            Image_Logo.scale2D = new Vector2(70f / Image_Logo.boundingBox.Width, 70f / Image_Logo.boundingBox.Height);
             Images.Add(Image_Logo);
 
             Text_Name = new FloatingText(FloatingText.Alignment.MIDDLE,
@@ -164,7 +164,7 @@ namespace Doodle_Defense.GameMaterial.Index
 
             if (e != null)
             {
-                Image_Logo.scale2D = new Vector2(70 / Image_Logo.boundingBox.Width, 70 / Image_Logo.boundingBox.Height);
+                Image_Logo.scale2D = new Vector2(70f / Image_Logo.boundingBox.Width, 70f / Image_Logo.boundingBox.Height);
                 Text_Name.Text = _EnemyType.ToString();
 
                 if (!e.isFlying)

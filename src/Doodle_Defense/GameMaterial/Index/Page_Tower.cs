@@ -73,7 +73,7 @@ namespace Doodle_Defense.GameMaterial.Index
             Image_Logo = new AnimatedEntity("Artwork\\Towers\\ARROW NORMAL", depth - 0.1f);
             Image_Logo.origin = Vector2.Zero;
             Image_Logo.position = position + new Vector2(10, 10);
-            Image_Logo.scale2D = new Vector2(70 / Image_Logo.boundingBox.Width, 70 / Image_Logo.boundingBox.Height);
+            Image_Logo.scale2D = new Vector2(70f / Image_Logo.boundingBox.Width, 70f / Image_Logo.boundingBox.Height);
             Images.Add(Image_Logo);
 
             Text_Name = new FloatingText(FloatingText.Alignment.MIDDLE,
@@ -194,19 +194,19 @@ namespace Doodle_Defense.GameMaterial.Index
             switch (_TowerType)
             {
                 case TowerType.WALL:
-                    Image_Logo.ChangeSprite("Artwork\\Towers\\WALL " + element.ToString().ToUpper(), 6, 1, 0, depth);
+                    Image_Logo.ChangeSprite("Artwork\\Towers\\WALL " + element.ToString().ToUpper(), 6, 1, 0, depth - 0.1f);
                     break;
                 case TowerType.ARROW:
-                    Image_Logo.ChangeSprite("Artwork\\Towers\\ARROW " + element.ToString().ToUpper(), 1, 1, 0, depth);
+                    Image_Logo.ChangeSprite("Artwork\\Towers\\ARROW " + element.ToString().ToUpper(), 1, 1, 0, depth - 0.1f);
                     break;
                 case TowerType.CANNON:
-                    Image_Logo.ChangeSprite("Artwork\\Towers\\CANNON " + element.ToString().ToUpper(), 1, 1, 0, depth);
+                    Image_Logo.ChangeSprite("Artwork\\Towers\\CANNON " + element.ToString().ToUpper(), 1, 1, 0, depth - 0.1f);
                     break;
                 case TowerType.SONIC:
-                    Image_Logo.ChangeSprite("Artwork\\Towers\\SONIC " + element.ToString().ToUpper(), 1, 1, 0, depth);
+                    Image_Logo.ChangeSprite("Artwork\\Towers\\SONIC " + element.ToString().ToUpper(), 1, 1, 0, depth - 0.1f);
                     break;
                 case TowerType.ANTIAIR:
-                    Image_Logo.ChangeSprite("Artwork\\Towers\\ANTIAIR " + element.ToString().ToUpper(), 1, 1, 0, depth);
+                    Image_Logo.ChangeSprite("Artwork\\Towers\\ANTIAIR " + element.ToString().ToUpper(), 1, 1, 0, depth - 0.1f);
                     break;
             }
 
@@ -215,7 +215,7 @@ namespace Doodle_Defense.GameMaterial.Index
 
             if (e != null)
             {
-                Image_Logo.scale2D = new Vector2(70 / Image_Logo.boundingBox.Width, 70 / Image_Logo.boundingBox.Height);
+                Image_Logo.scale2D = new Vector2(70f / Image_Logo.boundingBox.Width, 70f / Image_Logo.boundingBox.Height);
                 Text_Name.Text = e.type.ToString() + " L:" + lvl.ToString();
 
                 if (e.type == TowerType.ANTIAIR)
@@ -271,11 +271,11 @@ namespace Doodle_Defense.GameMaterial.Index
 
                     if (e.element == TowerElement.FIRE)
                     {
-                        Image_UDMG.ChangeSprite("Artwork\\Buttons\\Index\\flame", 1, 1, 0, depth);
+                        Image_UDMG.ChangeSprite("Artwork\\Buttons\\Index\\flame", 1, 1, 0, depth - 0.1f);
                     }
                     else
                     {
-                        Image_UDMG.ChangeSprite("Artwork\\Buttons\\Index\\ice", 1, 1, 0, depth);
+                        Image_UDMG.ChangeSprite("Artwork\\Buttons\\Index\\ice", 1, 1, 0, depth - 0.1f);
                     }
                 }
                 else

@@ -61,7 +61,10 @@ namespace GameMaterial.Text_Pop_Up
 				lifeTime -= 1;
 				if(curColor.A > 0)
 				{
-					curColor.A -= (byte)transitionValue;
+					if(curColor.A < (byte)transitionValue)
+						curColor.A = 0;
+					else
+						curColor.A -= (byte)transitionValue;
 					position.Y -= .5f;
 				}
 			}

@@ -123,7 +123,7 @@ namespace GameMaterial.Training
 					Enabled = true;
 					TextArrow.Visible = true;
 					TextArrow.Enabled = true;
-					Chat_Btn.Visible = true;
+					DetermineChatFlow();
 					TextDisplay.Visible = true;
 					TextDisplay.Enabled = true;
 					State = States.FADEIN;
@@ -214,7 +214,7 @@ namespace GameMaterial.Training
 				{
 					text = text.Remove(0, testLine); //Clean it up
 					text = text.TrimStart(' ');
-					for(int i = 0; i < (lineCount % displayIncre) - 1; i++) //Create the remainder of the requested size
+					for(int i = lineCount % displayIncre; i < displayIncre; i++) //Create the remainder of the requested size
 					{
 						textList.Add("");
 						lineCount += 1;
