@@ -220,7 +220,7 @@ namespace GameMaterial.Screens
                 }
                 for (int i = 0; i < totalMonsters; i++)
                 {
-                    if (i == 4)
+                    if (i == (int)WaveManager.Enemies.DIVIDING)
                     {
                         AnimatedEntity temp = new AnimatedEntity("Artwork\\Enemies\\" + WaveManager.Enemies.DIVIDING.ToString().ToUpper(), 1, 3, 0, 0.5f, true);
                         temp.currentFrame = 2;
