@@ -675,7 +675,7 @@ namespace GameMaterial.Screens
                 outPut.X = leftWall.X;
                 outPut.Y = leftWall.Y + (tilesize * point.Y);
             }
-            else if (point.X == 13)
+            else if (point.X == Level.MAX_WIDTH)
             {
                 outPut.X = rightWall.X;
                 outPut.Y = rightWall.Y + (tilesize * point.Y);
