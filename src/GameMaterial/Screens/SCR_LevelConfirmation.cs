@@ -297,7 +297,7 @@ namespace GameMaterial.Screens
                 foreach (Button b in difficultyButtons)
                 {
                     b.curColor = Color.Transparent;
-                    ScreenComponents.Add((AnimatedEntity)b);
+                    ScreenComponents.Add(b);
                 }
 
                 foreach (AnimatedEntity i in Images)
