@@ -595,11 +595,11 @@ namespace GameMaterial.Screens
                         toPanel.items.Clear();
                         spawnPos.X = 45;
                         spawnPos.Y = 208;
-                        int convertedWorldName = (worldNumber - 1) * 10 + 1;
+                        int levelNumber = (worldNumber - 1) * 10 + 1;
                         _SelectedWorld = worldNumber;
                         for (int i = 0; i < 10; i++)
                         {
-                            TextButton TB = new TextButton(convertedWorldName.ToString(), "Artwork\\Buttons\\Selection\\Small", spawnPos, 2, 7, .95f, 1.7f);
+                            TextButton TB = new TextButton(levelNumber.ToString(), "Artwork\\Buttons\\Selection\\Small", spawnPos, 2, 7, .95f, 1.7f);
                             TB.text.position.Y += 12;
                             TB.text.boundingBox.Y += 12;
                             toPanel.items.Add(TB);
@@ -621,7 +621,7 @@ namespace GameMaterial.Screens
                                 TB.text.Visible = true;
                                 TB.text.Enabled = true;
                             }
-                            convertedWorldName++;
+                            levelNumber++;
                         }
 
                         foreach (TextButton TB in panels[0].items)
