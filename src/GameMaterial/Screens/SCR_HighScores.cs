@@ -554,7 +554,7 @@ namespace GameMaterial.Screens
             }
 
             int secondsMinutes = ((int)data.top_time) % 1800 / 30;
-            string extraPad = (secondsMinutes >= ScoresPerPage) ? "" : "0";
+            string extraPad = (secondsMinutes >= 10) ? "" : "0";
             ft_Top_Time.Text = (((int)data.top_time) / 1800).ToString() + ":" + extraPad + secondsMinutes.ToString();
             ft_Top_DMG.Text = data.top_TotalDmg.ToString();
             ft_Top_DPS.Text = data.top_avgDPS.ToString();
