@@ -553,9 +553,9 @@ namespace GameMaterial.Screens
                 ProcessNewList(data.scores);
             }
 
-            int secondsMinutes = ((int)data.top_time) % 1800 / 30;
+            int secondsMinutes = data.top_time % 1800 / 30;
             string extraPad = (secondsMinutes >= 10) ? "" : "0";
-            ft_Top_Time.Text = (((int)data.top_time) / 1800).ToString() + ":" + extraPad + secondsMinutes.ToString();
+            ft_Top_Time.Text = (data.top_time / 1800).ToString() + ":" + extraPad + secondsMinutes.ToString();
             ft_Top_DMG.Text = data.top_TotalDmg.ToString();
             ft_Top_DPS.Text = data.top_avgDPS.ToString();
             ft_Top_Path.Text = data.top_longestPath.ToString();
@@ -575,8 +575,7 @@ namespace GameMaterial.Screens
                     foreach (GameMaterial.HighScores.ScoreData hsd in data)
                     {
                         highScoreArray_Name[count].Text = hsd.name;
-                        int repl = hsd.score;
-                        highScoreArray_Score[count].Text = (repl).ToString();
+                        highScoreArray_Score[count].Text = hsd.score.ToString();
                         count++;
                         if (count >= ScoresPerPage)
                         {
