@@ -572,7 +572,7 @@ namespace Doodle_Defense.GameMaterial.Screens
             _LastTried_NewUser_Name = string.Empty;
             _LastTried_NewUser_Password = string.Empty;
 
-            if (!string.IsNullOrEmpty(name) && name.Length >= 4 && name.Length <= 16)
+            if (!string.IsNullOrEmpty(name) && name.Length >= User.MIN_USER_LENGTH && name.Length <= User.MAX_USER_LENGTH)
             {
                 if (!string.IsNullOrEmpty(password) && password.Length >= 4 && password.Length <= 16)
                 {             
@@ -598,7 +598,7 @@ namespace Doodle_Defense.GameMaterial.Screens
             }
             else
             {
-                message = String.Format("Username cannot be empty and must be between {0} and {1} characters long.", 4, 16);
+                message = String.Format("Username cannot be empty and must be between {0} and {1} characters long.", User.MIN_USER_LENGTH, User.MAX_USER_LENGTH);
             }
 
             ft_errorMessage.Text = message;
