@@ -141,9 +141,7 @@ namespace GameMaterial.Screens
                             SS = ScreenStage.FADEOUT;
                             if (!gameController.shouldBeRestarted && Miscellaneous.Statistics.lives > 0) { Audio.SoundManager.PlaySound("Victory"); }
                         }
-                        GamePadState gamePadState = GamePad.GetState(PlayerIndex.One);
-                        GamePadButtons gamePadButton = gamePadState.Buttons;
-                        if (gamePadButton.Back == ButtonState.Pressed)
+                        if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
                         {
                             Graphics.InputManager.InputManager.InputResolved = true;
                             SS = ScreenStage.PAUSED;
