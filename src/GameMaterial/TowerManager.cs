@@ -43,53 +43,53 @@ namespace GameMaterial
             SoundManager.PlaySound("Scribble");
             if (t.type == Tower.TowerType.ARROW)
             {
-                ArrowTower tower8 = new ArrowTower(t);
-                tower8.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
-                tower8.position.X = tower8.boundingBox.X = loc.Center.X - 1;
-                tower8.position.Y = tower8.boundingBox.Y = loc.Center.Y - 1;
-                tower8.gridLocation = gridLoc;
-                tower8.totalCost = costSoFar + tower8.stats.cost;
+                ArrowTower arrow = new ArrowTower(t);
+                arrow.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                arrow.position.X = arrow.boundingBox.X = loc.Center.X - 1;
+                arrow.position.Y = arrow.boundingBox.Y = loc.Center.Y - 1;
+                arrow.gridLocation = gridLoc;
+                arrow.totalCost = costSoFar + arrow.stats.cost;
                 if (this.tower_counts[0] != 0)
                 {
-                    tower8.totalCost += this.repetitionCharge;
+                    arrow.totalCost += this.repetitionCharge;
                 }
-                tower8.fullColor = tower8.curColor = new Color((int)(135 + (tower8.level * 40)), (int)(135 + (tower8.level * 40)), (int)(135 + (tower8.level * 40)), 0xff);
-                this.towers.Add(tower8);
-                this.activeTowers.Add(tower8);
+                arrow.fullColor = arrow.curColor = new Color((int)(135 + (arrow.level * 40)), (int)(135 + (arrow.level * 40)), (int)(135 + (arrow.level * 40)), 0xff);
+                this.towers.Add(arrow);
+                this.activeTowers.Add(arrow);
                 this.tower_counts[0]++;
             }
             if (t.type == Tower.TowerType.CANNON)
             {
-                CannonTower tower7 = new CannonTower(t);
-                tower7.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
-                tower7.position.X = tower7.boundingBox.X = loc.Center.X - 1;
-                tower7.position.Y = tower7.boundingBox.Y = loc.Center.Y - 1;
-                tower7.gridLocation = gridLoc;
-                tower7.totalCost = costSoFar + tower7.stats.cost;
+                CannonTower cannon = new CannonTower(t);
+                cannon.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                cannon.position.X = cannon.boundingBox.X = loc.Center.X - 1;
+                cannon.position.Y = cannon.boundingBox.Y = loc.Center.Y - 1;
+                cannon.gridLocation = gridLoc;
+                cannon.totalCost = costSoFar + cannon.stats.cost;
                 if (this.tower_counts[1] != 0)
                 {
-                    tower7.totalCost += this.repetitionCharge;
+                    cannon.totalCost += this.repetitionCharge;
                 }
-                tower7.fullColor = tower7.curColor = new Color((int)(135 + (tower7.level * 40)), (int)(135 + (tower7.level * 40)), (int)(135 + (tower7.level * 40)), 0xff);
-                this.towers.Add(tower7);
-                this.activeTowers.Add(tower7);
+                cannon.fullColor = cannon.curColor = new Color((int)(135 + (cannon.level * 40)), (int)(135 + (cannon.level * 40)), (int)(135 + (cannon.level * 40)), 0xff);
+                this.towers.Add(cannon);
+                this.activeTowers.Add(cannon);
                 this.tower_counts[1]++;
             }
             if (t.type == Tower.TowerType.SONIC)
             {
-                SonicTower tower6 = new SonicTower(t);
-                tower6.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
-                tower6.position.X = tower6.boundingBox.X = loc.Center.X - 1;
-                tower6.position.Y = tower6.boundingBox.Y = loc.Center.Y - 1;
-                tower6.gridLocation = gridLoc;
-                tower6.totalCost = costSoFar + tower6.stats.cost;
+                SonicTower sonic = new SonicTower(t);
+                sonic.depth += (gridLoc.X + gridLoc.Y) * 0.001f;
+                sonic.position.X = sonic.boundingBox.X = loc.Center.X - 1;
+                sonic.position.Y = sonic.boundingBox.Y = loc.Center.Y - 1;
+                sonic.gridLocation = gridLoc;
+                sonic.totalCost = costSoFar + sonic.stats.cost;
                 if (this.tower_counts[2] != 0)
                 {
-                    tower6.totalCost += this.repetitionCharge;
+                    sonic.totalCost += this.repetitionCharge;
                 }
-                tower6.fullColor = tower6.curColor = new Color((int)(135 + (tower6.level * 40)), (int)(135 + (tower6.level * 40)), (int)(135 + (tower6.level * 40)), 0xff);
-                this.towers.Add(tower6);
-                this.activeTowers.Add(tower6);
+                sonic.fullColor = sonic.curColor = new Color((int)(135 + (sonic.level * 40)), (int)(135 + (sonic.level * 40)), (int)(135 + (sonic.level * 40)), 0xff);
+                this.towers.Add(sonic);
+                this.activeTowers.Add(sonic);
                 this.tower_counts[2]++;
             }
             if (t.type == Tower.TowerType.ANTIAIR)
@@ -205,35 +205,35 @@ namespace GameMaterial
             {
                 this.radiusRing.HideRing();
             }
-            foreach (Tower tower3 in this.activeTowers)
+            foreach (Tower tower in this.activeTowers)
             {
-                if (tower3.canAttack)
+                if (tower.canAttack)
                 {
-                    if (((tower3.target != null) && tower3.Enabled) && activeEnemies.Contains(tower3.target))
+                    if (((tower.target != null) && tower.Enabled) && activeEnemies.Contains(tower.target))
                     {
-                        tower3.distanceFromTarget = Vector2.Distance(tower3.position, tower3.target.position);
-                        if (tower3.distanceFromTarget < tower3.stats.range)
+                        tower.distanceFromTarget = Vector2.Distance(tower.position, tower.target.position);
+                        if (tower.distanceFromTarget < tower.stats.range)
                         {
-                            tower3.Attack();
-                            tower3.canAttack = false;
-                            tower3.cooldown = 0;
+                            tower.Attack();
+                            tower.canAttack = false;
+                            tower.cooldown = 0;
                         }
                         else
                         {
-                            tower3.target = null;
+                            tower.target = null;
                         }
                         continue;
                     }
-                    tower3.distanceFromTarget = 1000f;
+                    tower.distanceFromTarget = 1000f;
                     foreach (Entity entity in activeEnemies)
                     {
-                        if (entity.Enabled && ((!entity.isFlying || tower3.canAttackAir) && (entity.isFlying || tower3.canAttackGround)))
+                        if (entity.Enabled && ((!entity.isFlying || tower.canAttackAir) && (entity.isFlying || tower.canAttackGround)))
                         {
-                            this.temp = Vector2.Distance(tower3.position, entity.position);
-                            if (this.temp < tower3.distanceFromTarget)
+                            this.temp = Vector2.Distance(tower.position, entity.position);
+                            if (this.temp < tower.distanceFromTarget)
                             {
-                                tower3.target = entity;
-                                tower3.distanceFromTarget = this.temp;
+                                tower.target = entity;
+                                tower.distanceFromTarget = this.temp;
                             }
                         }
                     }
