@@ -53,7 +53,7 @@ namespace GameMaterial
                 {
                     arrow.totalCost += this.repetitionCharge;
                 }
-                arrow.fullColor = arrow.curColor = new Color((int)(135 + (arrow.level * 40)), (int)(135 + (arrow.level * 40)), (int)(135 + (arrow.level * 40)), 0xff);
+                arrow.fullColor = arrow.curColor = new Color(135 + (arrow.level * 40), 135 + (arrow.level * 40), 135 + (arrow.level * 40), 0xff);
                 this.towers.Add(arrow);
                 this.activeTowers.Add(arrow);
                 this.tower_counts[0]++;
@@ -70,7 +70,7 @@ namespace GameMaterial
                 {
                     cannon.totalCost += this.repetitionCharge;
                 }
-                cannon.fullColor = cannon.curColor = new Color((int)(135 + (cannon.level * 40)), (int)(135 + (cannon.level * 40)), (int)(135 + (cannon.level * 40)), 0xff);
+                cannon.fullColor = cannon.curColor = new Color(135 + (cannon.level * 40), 135 + (cannon.level * 40), 135 + (cannon.level * 40), 0xff);
                 this.towers.Add(cannon);
                 this.activeTowers.Add(cannon);
                 this.tower_counts[1]++;
@@ -87,7 +87,7 @@ namespace GameMaterial
                 {
                     sonic.totalCost += this.repetitionCharge;
                 }
-                sonic.fullColor = sonic.curColor = new Color((int)(135 + (sonic.level * 40)), (int)(135 + (sonic.level * 40)), (int)(135 + (sonic.level * 40)), 0xff);
+                sonic.fullColor = sonic.curColor = new Color(135 + (sonic.level * 40), 135 + (sonic.level * 40), 135 + (sonic.level * 40), 0xff);
                 this.towers.Add(sonic);
                 this.activeTowers.Add(sonic);
                 this.tower_counts[2]++;
@@ -104,7 +104,7 @@ namespace GameMaterial
                 {
                     air.totalCost += this.repetitionCharge;
                 }
-                air.fullColor = air.curColor = new Color((int)(135 + (air.level * 40)), (int)(135 + (air.level * 40)), (int)(135 + (air.level * 40)), 0xff);
+                air.fullColor = air.curColor = new Color(135 + (air.level * 40), 135 + (air.level * 40), 135 + (air.level * 40), 0xff);
                 this.towers.Add(air);
                 this.activeTowers.Add(air);
                 this.tower_counts[3]++;
