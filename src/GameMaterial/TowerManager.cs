@@ -19,7 +19,7 @@ namespace GameMaterial
         public int[] tower_counts = new int[5];
         public int repetitionCharge = 5;
         public TowerRadiusRing radiusRing;
-        private float temp = 10000f;
+        private float distance = 10000f;
 
         public TowerManager()
         {
@@ -229,11 +229,11 @@ namespace GameMaterial
                     {
                         if (entity.Enabled && ((!entity.isFlying || tower.canAttackAir) && (entity.isFlying || tower.canAttackGround)))
                         {
-                            this.temp = Vector2.Distance(tower.position, entity.position);
-                            if (this.temp < tower.distanceFromTarget)
+                            this.distance = Vector2.Distance(tower.position, entity.position);
+                            if (this.distance < tower.distanceFromTarget)
                             {
                                 tower.target = entity;
-                                tower.distanceFromTarget = this.temp;
+                                tower.distanceFromTarget = this.distance;
                             }
                         }
                     }
