@@ -22,10 +22,8 @@ namespace GameMaterial
             using Stream towerStream = TitleContainer.OpenStream("Content\\Resources\\TowerDictionary.xml");
             IEnumerable<XElement> enumerable = from x in XDocument.Load(towerStream).Document.Descendants(XName.Get("DTower"))
                 select x;
-            XElement element = null;
-            foreach (XElement element2 in enumerable)
+            foreach (XElement element in enumerable)
             {
-                element = element2;
                 DTower item = new DTower();
                 item.element = (Tower.TowerElement)Enum.Parse(typeof(Tower.TowerElement), element.Attribute("Element").Value, false);
                 item.type = (Tower.TowerType)Enum.Parse(typeof(Tower.TowerType), element.Attribute("Type").Value, false);
