@@ -20,9 +20,9 @@ namespace GameMaterial
         {
             Dictionary_Tower.Clear();
             using Stream towerStream = TitleContainer.OpenStream("Content\\Resources\\TowerDictionary.xml");
-            IEnumerable<XElement> enumerable = from x in XDocument.Load(towerStream).Document.Descendants(XName.Get("DTower"))
+            IEnumerable<XElement> towerElements = from x in XDocument.Load(towerStream).Document.Descendants(XName.Get("DTower"))
                 select x;
-            foreach (XElement element in enumerable)
+            foreach (XElement element in towerElements)
             {
                 DTower item = new DTower();
                 item.element = (Tower.TowerElement)Enum.Parse(typeof(Tower.TowerElement), element.Attribute("Element").Value, false);
