@@ -28,7 +28,7 @@ namespace GameMaterial
                 item.element = (Tower.TowerElement)Enum.Parse(typeof(Tower.TowerElement), element.Attribute("Element").Value, false);
                 item.type = (Tower.TowerType)Enum.Parse(typeof(Tower.TowerType), element.Attribute("Type").Value, false);
                 item.level = int.Parse(element.Attribute("Level").Value);
-                item.stats = new Stats(int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("damage")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("cost")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("range")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("fireRate")).Value), ((float) int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("uDamage")).Value)) / 100f, int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("uDuration")).Value));
+                item.stats = new Stats(int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("damage")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("cost")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("range")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("fireRate")).Value), int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("uDamage")).Value) / 100f, int.Parse(element.Element(XName.Get("stats")).Element(XName.Get("uDuration")).Value));
                 Dictionary_Tower.Add(item);
             }
         }
