@@ -119,10 +119,8 @@ namespace GameMaterial.Entities.Towers
         }
         public void CreateAndUpdateTower(List<Tower> _listOfTowers)
         {
-            foreach (Tower t in _listOfTowers)
+            foreach (Wall w in _listOfTowers)
             {
-                Wall w = (Wall)t;
-
                 //Tower is on left ////////////////
                 if (w.gridLocation.X == this.gridLocation.X - 1 && w.gridLocation.Y == this.gridLocation.Y)
                 {
