@@ -659,7 +659,7 @@ namespace GameMaterial
             waveManager.waveOrderOverlay.SetUpWaveOrder(waveManager.waves);
 
             towerManager.towerDictionary.LoadData();
-            DTower w         = new DTower();
+            DTower dTower    = new DTower();
             Tower.TowerType t= Tower.TowerType.ARROW;
             Rectangle size   = new Rectangle();
             foreach (Twr twr in LevelLoader.LevelLoader.LoadedLevel.listOfTowers)
@@ -706,8 +706,8 @@ namespace GameMaterial
                     size.Height     = size.Width;
                     size.X          = Pathing.nodeGrid[twr.x, twr.y].pos.X - size.Width/2;
                     size.Y          = Pathing.nodeGrid[twr.x, twr.y].pos.Y - size.Width/2;
-                    w               = towerManager.GetTowerData(Tower.TowerElement.NORMAL, t, 0);
-                    towerManager.CreateTower(w, size, Pathing.nodeGrid[twr.x, twr.y].gridLoc, 0);
+                    dTower          = towerManager.GetTowerData(Tower.TowerElement.NORMAL, t, 0);
+                    towerManager.CreateTower(dTower, size, Pathing.nodeGrid[twr.x, twr.y].gridLoc, 0);
                     towerManager.towers[towerManager.towers.Count - 1].curColor = Color.Black;
                 }
             }
