@@ -34,7 +34,7 @@ namespace GameMaterial
         public WaveOrderOverlay waveOrderOverlay;
 
         private Point _GridStartingPos = new Point(76, 26);
-        private int _GrideNodeSize = 50;
+        private int _GridNodeSize = 50;
 
         private int CurrentWaveNum
         {
@@ -140,7 +140,7 @@ namespace GameMaterial
                 GameMaterial.LevelLoader.Pt e = new GameMaterial.LevelLoader.Pt(6, 0);
                 if(Ends.Count>counter)
                     e = Ends[counter];
-                pathing.Add(new Path_Finding.Pathing(_GrideNodeSize, _GridStartingPos, 14, 7, new Point(pt.X, pt.Y), new Point(e.X,e.Y)));
+                pathing.Add(new Path_Finding.Pathing(_GridNodeSize, _GridStartingPos, 14, 7, new Point(pt.X, pt.Y), new Point(e.X,e.Y)));
                 counter++;
             }
 

@@ -111,7 +111,7 @@ namespace Path_Finding
             
         }
 
-        private Point GetOffScreenLocationOfPt(Point _GridStartingPos, int _GrideNodeSize, Point pnt)
+        private Point GetOffScreenLocationOfPt(Point _GridStartingPos, int _GridNodeSize, Point pnt)
         {
             Point result = new Point(0, 0);
 
@@ -130,7 +130,7 @@ namespace Path_Finding
             }
             else
             {
-                result.X = _GridStartingPos.X + (pnt.X * _GrideNodeSize) + _GrideNodeSize / 2;
+                result.X = _GridStartingPos.X + (pnt.X * _GridNodeSize) + _GridNodeSize / 2;
             }
 
             if (pnt.Y == 0)
@@ -140,7 +140,7 @@ namespace Path_Finding
                     result.Y = -xOffset;
                 }
                 else
-                    result.Y = _GridStartingPos.Y + (pnt.Y * _GrideNodeSize) + _GrideNodeSize / 2;
+                    result.Y = _GridStartingPos.Y + (pnt.Y * _GridNodeSize) + _GridNodeSize / 2;
             }
             else if (pnt.Y == 6)
             {
@@ -149,11 +149,11 @@ namespace Path_Finding
                     result.Y = (480 + yOffset);
                 }
                 else
-                    result.Y = _GridStartingPos.Y + (pnt.Y * _GrideNodeSize) + _GrideNodeSize / 2;
+                    result.Y = _GridStartingPos.Y + (pnt.Y * _GridNodeSize) + _GridNodeSize / 2;
             }
             else
             {
-                result.Y = _GridStartingPos.Y + (pnt.Y * _GrideNodeSize) + _GrideNodeSize / 2;
+                result.Y = _GridStartingPos.Y + (pnt.Y * _GridNodeSize) + _GridNodeSize / 2;
             }
 
             return result;
