@@ -112,7 +112,7 @@ namespace GameMaterial
             waves = new List<Wave>();
 
             pathing.Clear();
-            pathing.Add(new Path_Finding.Pathing(50, new Point(76, 26), 14, 7, new Point(0, 6), new Point(13, 0)));
+            pathing.Add(new Path_Finding.Pathing(_GridNodeSize, _GridStartingPos, 14, 7, new Point(0, 6), new Point(13, 0)));
 
             waveOrderOverlay = new WaveOrderOverlay(waves);
         }
