@@ -331,9 +331,9 @@ namespace Path_Finding
         {
             Point result = new Point(1000,1000);
             int currentLowest = 1000;
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < gridWidth; i++)
 			{
-                for (int j = 0; j < 7; j++)
+                for (int j = 0; j < gridHeight; j++)
                 {
                     if (nodeGrid[i, j].open)
                         if (Math.Abs(_start.X - i) + Math.Abs(_start.Y - j) < currentLowest)
