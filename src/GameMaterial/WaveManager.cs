@@ -193,10 +193,10 @@ namespace GameMaterial
 
                         if (WaveCount != -1)
                         {
-                            Statistics.max_timeBonus = (int)timeBeforeFirstWave;
+                            Statistics.max_timeBonus = timeBeforeFirstWave;
                             Statistics.max_timeBonus += 150;
                             for (int i = 0; i < waves.Count; i++)
-                                Statistics.max_timeBonus += timeBetweenWaves + (int)(timeBetweenUnits / (float)waves[i].enemies[0].speed * (waves[i].enemies.Count() - 1));
+                                Statistics.max_timeBonus += timeBetweenWaves + (int)(timeBetweenUnits / waves[i].enemies[0].speed * (waves[i].enemies.Count() - 1));
                         }
                         else
                         {
@@ -216,7 +216,7 @@ namespace GameMaterial
                                 waveStage = WaveStages.SPAWNINGUNITS;
                                 Audio.SoundManager.PlaySound("WaveStart");
 
-                                TimeBeforeNextWave = timeBetweenWaves + (int)(timeBetweenUnits / (float)waves[0].enemies[0].speed * (waves[0].enemies.Count() - 1));
+                                TimeBeforeNextWave = timeBetweenWaves + (int)(timeBetweenUnits / waves[0].enemies[0].speed * (waves[0].enemies.Count() - 1));
                                 CurrentWaveNum++;
                                 canSkipToNextWave = false;
 
@@ -244,7 +244,7 @@ namespace GameMaterial
 
                             if (waves.Count - 1 <= 0 && WaveCount != -1) { TimeBeforeNextWave = 0; }
                             else
-                                TimeBeforeNextWave = timeBetweenWaves + (int)(timeBetweenUnits / (float)waves[0].enemies[0].speed * (waves[0].enemies.Count() - 1));
+                                TimeBeforeNextWave = timeBetweenWaves + (int)(timeBetweenUnits / waves[0].enemies[0].speed * (waves[0].enemies.Count() - 1));
                             canSkipToNextWave = false;
 
                             waveOrderOverlay.AdvanceWaveOrder();
@@ -263,7 +263,7 @@ namespace GameMaterial
                         TimeBeforeNextWave--;
                         if (_timeBeforeNextUnit-- < 1)
                         {
-                            _timeBeforeNextUnit = (int)(timeBetweenUnits / (float)waves[0].enemies[0].speed);
+                            _timeBeforeNextUnit = (int)(timeBetweenUnits / waves[0].enemies[0].speed);
                             if (TotalPaths > 1)
                                 _timeBeforeNextUnit = _timeBeforeNextUnit / TotalPaths;
 
@@ -371,14 +371,14 @@ namespace GameMaterial
             //remove wave order overlay
             waveOrderOverlay.UnloadWaveOverlay(_screenComponents, _screenStrings);
             _screenComponents.Remove(waveOrderOverlay.WaveBackground);
-            _screenComponents.Remove((Graphics.Animation.AnimatedEntity)waveOrderOverlay);
+            _screenComponents.Remove(waveOrderOverlay);
             waveOrderOverlay = null;
             pathing = null;
 
             //remove currently displayed enemies & clear all existing lists
             for (int i = 0; i < listOfActiveEnemies.Count; i++)
             {
-                _screenComponents.Remove((Graphics.Animation.AnimatedEntity)listOfActiveEnemies[i]);
+                _screenComponents.Remove(listOfActiveEnemies[i]);
                 listOfActiveEnemies[i] = null;
             }
             listOfActiveEnemies.Clear();
@@ -386,7 +386,7 @@ namespace GameMaterial
             {
                 for (int c = 0; c < waves[i].enemies.Count; c++)
                 {
-                    _screenComponents.Remove((Graphics.Animation.AnimatedEntity)waves[i].enemies[c]);
+                    _screenComponents.Remove(waves[i].enemies[c]);
                     waves[i].enemies[c] = null;
                 }
                 waves[i].enemies.Clear();

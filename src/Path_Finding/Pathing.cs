@@ -403,8 +403,8 @@ namespace Path_Finding
 
         public Point ConvertToGridCoor(Point _pt)
         {
-            _pt.X = (int)(_pt.X - Pathing.nodeCollision[0, 0].X) / nodeSize;
-            _pt.Y = (int)(_pt.Y - Pathing.nodeCollision[0, 0].Y) / nodeSize;
+            _pt.X = (_pt.X - Pathing.nodeCollision[0, 0].X) / nodeSize;
+            _pt.Y = (_pt.Y - Pathing.nodeCollision[0, 0].Y) / nodeSize;
 
             return _pt;
         }

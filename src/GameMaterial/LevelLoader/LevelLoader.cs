@@ -189,7 +189,7 @@ namespace GameMaterial.LevelLoader
                 int numerical;
                 int.TryParse(ID, out numerical);
                 numerical--;
-                fileID = ((int)(numerical / 10)).ToString();
+                fileID = (numerical / 10).ToString();
             }
             else
             {

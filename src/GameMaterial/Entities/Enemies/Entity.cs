@@ -50,7 +50,7 @@ namespace GameMaterial.Entities.Enemies
             this.HP_Growth = _HP_Growth;
             this.CUR_HP = _baseHP + (levelDiff * this.HP_Growth);
 
-            this.CUR_HP = (int)((float)this.CUR_HP * GameSettings.GameDifficultyMultiplier);
+            this.CUR_HP = (int)(this.CUR_HP * GameSettings.GameDifficultyMultiplier);
 
             this.MAX_HP = this.CUR_HP;
             reward = _reward;
@@ -60,7 +60,7 @@ namespace GameMaterial.Entities.Enemies
             if (_boss == true)
             {
                 this.boss = _boss;
-                this.CUR_HP = this.MAX_HP = (int)((float)this.CUR_HP * 3.0f);
+                this.CUR_HP = this.MAX_HP = (int)(this.CUR_HP * 3.0f);
                 this.scale = this.scale * 1.5f;
                 this.reward = this.reward * 2;
                 this.curSpeed = this.speed *= 0.8f;

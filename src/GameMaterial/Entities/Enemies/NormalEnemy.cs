@@ -20,7 +20,7 @@ namespace GameMaterial.Entities.Enemies
             this.HP_Growth = 9;
             this.CUR_HP = 8 + (levelDiff * this.HP_Growth);
 
-            this.CUR_HP = (int)((float)this.CUR_HP * GameSettings.GameDifficultyMultiplier);
+            this.CUR_HP = (int)(this.CUR_HP * GameSettings.GameDifficultyMultiplier);
 
             this.MAX_HP = this.CUR_HP;
             reward = 1;
@@ -30,7 +30,7 @@ namespace GameMaterial.Entities.Enemies
             if (_boss == true)
             {
                 this.boss = _boss;
-                this.CUR_HP = this.MAX_HP = (int)((float)this.CUR_HP * 3.0f);
+                this.CUR_HP = this.MAX_HP = (int)(this.CUR_HP * 3.0f);
                 this.scale = this.scale * 1.5f;
                 this.reward = this.reward * 2;
                 this.curSpeed = this.speed *= 0.8f;

@@ -86,7 +86,7 @@ namespace GameMaterial.Entities.Projectiles
                         float _dist = Vector2.Distance(e.position, position);
                         if (_dist <= splashRadius + e.boundingBox.Width / 2)
                         {
-                            e.TakeDamage((outerDamage + (int)Math.Ceiling(((float)(damage - outerDamage) / (float)splashRadius) * Math.Max(0f, splashRadius - _dist))), uDur, uDmg);
+                            e.TakeDamage((outerDamage + (int)Math.Ceiling(((float)(damage - outerDamage) / splashRadius) * Math.Max(0f, splashRadius - _dist))), uDur, uDmg);
                         }
                     }
                 }
