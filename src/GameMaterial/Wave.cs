@@ -50,48 +50,42 @@ namespace GameMaterial
                     restrictedCollision = true;
                     for (int i = 0; i < count; i++)
                     {
-                        Normal normal = new Normal(Vector2.Zero, level, _boss);
-                        enemies.Add(normal);
+                        enemies.Add(new Normal(Vector2.Zero, level, _boss));
                     }
                     break;
                 case WaveManager.Enemies.SPEED:
                     restrictedCollision = true;
                     for (int i = 0; i < count; i++)
                     {
-                        Speed newSpeed = new Speed(Vector2.Zero, level, _boss);
-                        enemies.Add(newSpeed);
+                        enemies.Add(new Speed(Vector2.Zero, level, _boss));
                     }
                     break;
                 case WaveManager.Enemies.ARMORED:
                     restrictedCollision = true;
                     for (int i = 0; i < count; i++)
                     {
-                        Armored newArmored = new Armored(Vector2.Zero, level, _boss);
-                        enemies.Add(newArmored);
+                        enemies.Add(new Armored(Vector2.Zero, level, _boss));
                     }
                     break;
                 case WaveManager.Enemies.FLYING:
                     restrictedCollision = false;
                     for (int i = 0; i < count; i++)
                     {
-                        Flying newFlying = new Flying(Vector2.Zero, level, _boss);
-                        enemies.Add(newFlying);
+                        enemies.Add(new Flying(Vector2.Zero, level, _boss));
                     }
                     break;
                 case WaveManager.Enemies.DIVIDING:
                     restrictedCollision = true;
                     for (int i = 0; i < count; i++)
                     {
-                        Dividing newDividing = new Dividing(Vector2.Zero, level, Dividing.Stage.FULL, _boss);
-                        enemies.Add(newDividing);
+                        enemies.Add(new Dividing(Vector2.Zero, level, Dividing.Stage.FULL, _boss));
                     }
                     break;
                 case WaveManager.Enemies.PARACHUTE:
                     restrictedCollision = false;
                     for (int i = 0; i < count; i++)
                     {
-                        Parachute newParachute = new Parachute(Vector2.Zero, level, _boss);
-                        enemies.Add(newParachute);
+                        enemies.Add(new Parachute(Vector2.Zero, level, _boss));
                     }
                     break;
                 case WaveManager.Enemies.NEXTINLINE:
