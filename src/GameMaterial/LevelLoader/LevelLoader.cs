@@ -162,13 +162,11 @@ namespace GameMaterial.LevelLoader
                     {
                         waveEle = eleInner;
 
-                        Wave tempWave = new Wave(
+                        load.listOfWaves.Add(new Wave(
                             (WaveManager.Enemies)Enum.Parse(typeof(WaveManager.Enemies), waveEle.Attribute(XName.Get("type")).Value, false),
                             Int32.Parse(waveEle.Attribute(XName.Get("count")).Value),
                             Int32.Parse(waveEle.Attribute(XName.Get("level")).Value),
-                            Boolean.Parse(waveEle.Attribute(XName.Get("boss")).Value));
-
-                        load.listOfWaves.Add(tempWave);
+                            Boolean.Parse(waveEle.Attribute(XName.Get("boss")).Value)));
                     }
 
                     LoadedLevel = load;
