@@ -115,17 +115,17 @@ namespace Path_Finding
         {
             Point result = new Point(0, 0);
 
-            int xOffset = 20;
-            int yOffset = 25;
+            int nearOffset = 20;
+            int farOffset = 25;
             bool offscreenX = false;
             if (pnt.X == 0)
             {
-                result.X = -xOffset;
+                result.X = -nearOffset;
                 offscreenX = true;
             }
             else if (pnt.X == 13)
             {
-                result.X = 800 + yOffset;
+                result.X = 800 + farOffset;
                 offscreenX = true;
             }
             else
@@ -137,7 +137,7 @@ namespace Path_Finding
             {
                 if (!offscreenX)
                 {
-                    result.Y = -xOffset;
+                    result.Y = -nearOffset;
                 }
                 else
                     result.Y = _GridStartingPos.Y + (pnt.Y * _GridNodeSize) + _GridNodeSize / 2;
@@ -146,7 +146,7 @@ namespace Path_Finding
             {
                 if (!offscreenX)
                 {
-                    result.Y = (480 + yOffset);
+                    result.Y = (480 + farOffset);
                 }
                 else
                     result.Y = _GridStartingPos.Y + (pnt.Y * _GridNodeSize) + _GridNodeSize / 2;
