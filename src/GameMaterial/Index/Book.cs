@@ -614,13 +614,13 @@ namespace Doodle_Defense.GameMaterial.Index
                 }
 
                 DTower t = TowerDictionary.Dictionary_Tower[pageNumber];
-                Pages_Tower[0].ChangeEnemyOnPage(t.type, t.element, t.level);
+                Pages_Tower[0].ChangeTowerOnPage(t.type, t.element, t.level);
                 Pages_Tower[0].SetPageVisiblity(true);
 
                 if (pageNumber + 1 < TowerDictionary.Dictionary_Tower.Count)
                 {
                     t = TowerDictionary.Dictionary_Tower[pageNumber + 1];
-                    Pages_Tower[1].ChangeEnemyOnPage(t.type, t.element, t.level);
+                    Pages_Tower[1].ChangeTowerOnPage(t.type, t.element, t.level);
                     Pages_Tower[1].SetPageVisiblity(true);
                 }
                 else

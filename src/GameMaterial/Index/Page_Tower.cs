@@ -65,7 +65,7 @@ namespace Doodle_Defense.GameMaterial.Index
             }
 
             Init();
-            ChangeEnemyOnPage(_TowerType, _TowerElement, _TowerLevel);
+            ChangeTowerOnPage(_TowerType, _TowerElement, _TowerLevel);
         }
 
         void Init()
@@ -181,7 +181,7 @@ namespace Doodle_Defense.GameMaterial.Index
             base.Update();
         }
 
-        public void ChangeEnemyOnPage(TowerType type, TowerElement element, int lvl)
+        public void ChangeTowerOnPage(TowerType type, TowerElement element, int lvl)
         {
             _TowerType = type;
             _TowerElement = element;
