@@ -94,12 +94,12 @@ namespace Doodle_Defense.GameMaterial.Index
             Tabs = new Tab[(int)BookTabs.CLOSE + 1];
             
 
-            int tabDepth = 10;
+            int tabDelay = 10;
             Vector2 tabPos = new Vector2(Book_Destination - (int)(boundingBox.Width / 2) + 10, position.Y - (int)(boundingBox.Height / 2));
 
             for (int i = 0; i < Tabs.Length; i++)
             {
-                Tabs[i] = new Tab(((BookTabs)i).ToString(), tabPos, depth + .01f, 1, tabDepth * i);
+                Tabs[i] = new Tab(((BookTabs)i).ToString(), tabPos, depth + .01f, 1, tabDelay * i);
                 Tabs[i].Visible = false;
                 Tabs[i].position.Y += Tabs[i].boundingBox.Height - 5;
                 Tabs[i].text.position.Y = Tabs[i].position.Y + 20;
