@@ -211,10 +211,10 @@ namespace Doodle_Defense.GameMaterial.Index
                 if (e is Dividing)
                 {
                     int tempHP = e.GetMaxHP();
-                    Entity temp = new Dividing(Vector2.Zero, 50, Stage.HALF);
-                    Entity temp2 = new Dividing(Vector2.Zero, 50, Stage.LONE);
+                    Entity halfStage = new Dividing(Vector2.Zero, 50, Stage.HALF);
+                    Entity loneStage = new Dividing(Vector2.Zero, 50, Stage.LONE);
 
-                    tempHP += temp.GetMaxHP(); tempHP += temp2.GetMaxHP();
+                    tempHP += halfStage.GetMaxHP(); tempHP += loneStage.GetMaxHP();
 
                     if (tempHP > MAX_HP) { MAX_HP = tempHP; }
                 }
