@@ -95,7 +95,7 @@ namespace Doodle_Defense.GameMaterial.Index
             
 
             int tabDelay = 10;
-            Vector2 tabPos = new Vector2(Book_Destination - (int)(boundingBox.Width / 2) + 10, position.Y - (int)(boundingBox.Height / 2));
+            Vector2 tabPos = new Vector2(Book_Destination - boundingBox.Width / 2 + 10, position.Y - boundingBox.Height / 2);
 
             for (int i = 0; i < Tabs.Length; i++)
             {

@@ -98,7 +98,7 @@ namespace Doodle_Defense.GameMaterial.Index
             Images.Add(BAR_HP.Fill);
             Texts.Add(BAR_HP.Text);
 
-            BAR_SPD = new Page_Bar(depth - 0.1f, (int)((float)e.speed / (float)MAX_SPD * 100), new Vector2((Image_SPD.position.X + Image_SPD.boundingBox.Width + 10), Image_SPD.position.Y + 7));
+            BAR_SPD = new Page_Bar(depth - 0.1f, (int)(e.speed / MAX_SPD * 100), new Vector2((Image_SPD.position.X + Image_SPD.boundingBox.Width + 10), Image_SPD.position.Y + 7));
             Images.Add(BAR_SPD);
             Images.Add(BAR_SPD.Fill);
             Texts.Add(BAR_SPD.Text);
@@ -188,7 +188,7 @@ namespace Doodle_Defense.GameMaterial.Index
                 }
 
                 BAR_HP.RecalculateFill((int)((float)tempHP / (float)MAX_HP * 100), tempHP.ToString());
-                BAR_SPD.RecalculateFill((int)((float)e.speed / (float)MAX_SPD * 100), e.speed.ToString());
+                BAR_SPD.RecalculateFill((int)(e.speed / MAX_SPD * 100), e.speed.ToString());
                 BAR_REWARD.RecalculateFill((int)((float)e.reward / (float)MAX_REWARD * 100), e.reward.ToString());
             }
         }

@@ -137,7 +137,7 @@ namespace Doodle_Defense.GameMaterial.Index
             Images.Add(BAR_DMG.Fill);
             Texts.Add(BAR_DMG.Text);
 
-            BAR_COST = new Page_Bar(depth - 0.1f, (int)((float)0 / (float)MAX_COST * 100), new Vector2((Image_COST.position.X + Image_COST.boundingBox.Width + 10), Image_COST.position.Y + 3));
+            BAR_COST = new Page_Bar(depth - 0.1f, (int)(0f / MAX_COST * 100), new Vector2((Image_COST.position.X + Image_COST.boundingBox.Width + 10), Image_COST.position.Y + 3));
             Images.Add(BAR_COST);
             Images.Add(BAR_COST.Fill);
             Texts.Add(BAR_COST.Text);
@@ -235,11 +235,11 @@ namespace Doodle_Defense.GameMaterial.Index
                 }
 
                 BAR_DMG.RecalculateFill((int)((float)e.stats.damage / (float)MAX_DMG * 100), e.stats.damage.ToString());
-                BAR_COST.RecalculateFill((int)((float)e.stats.cost / (float)MAX_COST * 100), e.stats.cost.ToString());
+                BAR_COST.RecalculateFill((int)(e.stats.cost / MAX_COST * 100), e.stats.cost.ToString());
                 BAR_RNG.RecalculateFill((int)((float)e.stats.range / (float)MAX_RNG * 100), e.stats.range.ToString());
                 if (e.type != TowerType.WALL)
                 {
-                    BAR_SPD.RecalculateFill((int)(100 - (float)((e.stats.fireRate - MIN_FIRERATE) / (float)(MAX_FIRERATE - MIN_FIRERATE) * 100)), e.stats.fireRate.ToString());
+                    BAR_SPD.RecalculateFill((int)(100 - ((e.stats.fireRate - MIN_FIRERATE) / (float)(MAX_FIRERATE - MIN_FIRERATE) * 100)), e.stats.fireRate.ToString());
                 }
                 else
                 {
@@ -260,11 +260,11 @@ namespace Doodle_Defense.GameMaterial.Index
 
                     if (e.element == TowerElement.ICE)
                     {
-                        BAR_UDMG.RecalculateFill((int)(((float)(e.stats.uDamage * -1f) / (float)MAX_UDMG_ICE) * 100), (e.stats.uDamage * 100).ToString()+"%");
+                        BAR_UDMG.RecalculateFill((int)(((e.stats.uDamage * -1f) / MAX_UDMG_ICE) * 100), (e.stats.uDamage * 100).ToString()+"%");
                     }
                     else
                     {
-                        BAR_UDMG.RecalculateFill((int)(((float)e.stats.uDamage / (float)MAX_UDMG_FIRE) * 100), e.stats.uDamage.ToString());
+                        BAR_UDMG.RecalculateFill((int)((e.stats.uDamage / MAX_UDMG_FIRE) * 100), e.stats.uDamage.ToString());
                     }
 
                     BAR_UDUR.RecalculateFill((int)(((float)e.stats.uDuration / (float)MAX_UDUR) * 100), e.stats.uDuration.ToString());
