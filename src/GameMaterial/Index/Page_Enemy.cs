@@ -92,8 +92,7 @@ namespace Doodle_Defense.GameMaterial.Index
             Images.Add(Image_REWARD);
 
 
-            int tempHP = e.GetMaxHP();
-            BAR_HP = new Page_Bar(depth - 0.1f, (int)((float)tempHP / (float)MAX_HP * 100), new Vector2((Image_HP.position.X + Image_HP.boundingBox.Width + 10), Image_HP.position.Y + 7));
+            BAR_HP = new Page_Bar(depth - 0.1f, (int)((float)e.GetMaxHP() / (float)MAX_HP * 100), new Vector2((Image_HP.position.X + Image_HP.boundingBox.Width + 10), Image_HP.position.Y + 7));
             Images.Add(BAR_HP);
             Images.Add(BAR_HP.Fill);
             Texts.Add(BAR_HP.Text);

@@ -187,9 +187,7 @@ namespace Doodle_Defense.GameMaterial.Index
             _TowerElement = element;
             _TowerLevel = lvl;
 
-            TowerManager towers = new TowerManager();
-
-            global::GameMaterial.Entities.Towers.DTower e = towers.GetTowerData(element, type, lvl);
+            global::GameMaterial.Entities.Towers.DTower e = new TowerManager().GetTowerData(element, type, lvl);
 
             switch (_TowerType)
             {
