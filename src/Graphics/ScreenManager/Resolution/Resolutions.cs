@@ -106,8 +106,8 @@ namespace Graphics.ScreenManager.Resolution
 
 
                // Calculate the scale factor between our preferred resolution and the device final resolution
-               transformationScale.X = (float)Game1._instance.graphics.GraphicsDevice.Viewport.Width / preferredResolution.X;
-               transformationScale.Y = (float)Game1._instance.graphics.GraphicsDevice.Viewport.Height / preferredResolution.Y;
+               transformationScale.X = Game1._instance.graphics.GraphicsDevice.Viewport.Width / preferredResolution.X;
+               transformationScale.Y = Game1._instance.graphics.GraphicsDevice.Viewport.Height / preferredResolution.Y;
 
 
                // Get the smallest value between the scale factors)
