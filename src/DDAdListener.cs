@@ -5,7 +5,7 @@ using Android.Views;
 public class DDAdListener : AdListener
 {
 	Context context;
-	public bool AdLodaed;
+	public bool AdLoaded;
 	public bool AdFailedToLoad;
 	public bool AdOpened;
 	public bool AdClosed;
@@ -18,7 +18,7 @@ public class DDAdListener : AdListener
 
 	public void ResetStatus()
 	{
-		this.AdLodaed = false;
+		this.AdLoaded = false;
 		this.AdFailedToLoad = false;
 		this.AdOpened = false;
 		this.AdClosed = false;
@@ -27,7 +27,7 @@ public class DDAdListener : AdListener
 
 	public override void  OnAdLoaded ()
 	{
-		AdLodaed = true;
+		AdLoaded = true;
 	}
 
 	public override void  OnAdFailedToLoad (int errorCode)

@@ -44,7 +44,7 @@ namespace DoodleDefense.Tests
                     Assert.All(new[] { "INGAME", "PAUSE", "WINLOSS" }, name => Assert.True(Shown.Screen(name).IsLoaded, name));
                     Assert.True(ad.AdClosed, "the interstitial was shown and closed");
                     Assert.False(ads.IsAdOpen);
-                    Assert.True(ad.AdLodaed, "the next ad is loaded");
+                    Assert.True(ad.AdLoaded, "the next ad is loaded");
                 }
                 finally
                 {
