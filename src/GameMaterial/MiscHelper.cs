@@ -105,9 +105,9 @@ namespace Doodle_Defense.GameMaterial
                 ConnectivityManager connectivity = (ConnectivityManager)Activity.Instance.GetSystemService(Context.ConnectivityService);
                 NetworkInfo[] info = connectivity.GetAllNetworkInfo();
                 
-                foreach (NetworkInfo intwork in info)
+                foreach (NetworkInfo network in info)
                 {               
-                    isAvailable = ( intwork != null && intwork.IsConnected );
+                    isAvailable = ( network != null && network.IsConnected );
 
                     if ( isAvailable )
                         break;
