@@ -77,8 +77,8 @@ namespace DoodleDefenseAndroid.GameMaterial
                 KeyTextWatcher.completedDelegate = setcallback;
                 CloseButtonListener.closeDelegate = setcallback;
 
-                ((Android.App.Activity)Microsoft.Xna.Framework.Game.Activity).AddContentView(editview, editlayout);
-                ((Android.App.Activity)Microsoft.Xna.Framework.Game.Activity).AddContentView(exitButton, exitlayout);
+                Microsoft.Xna.Framework.Game.Activity.AddContentView(editview, editlayout);
+                Microsoft.Xna.Framework.Game.Activity.AddContentView(exitButton, exitlayout);
 
                 Android.Views.ViewGroup viewgroup = (Android.Views.ViewGroup)editview.Parent;
                 viewgroup.RemoveView(editview);
