@@ -69,7 +69,7 @@ namespace GameMaterial.Screens
 
         private enum ScreenStage { INITIALIZE, FADEIN, IDLE, FADEOUT, FADEOUTANDLOAD, EXIT };
 
-        public enum EImages { FIRST_UPGRADE, FINAL_UPGRADE, ELEMENT_FIRE, ELEMENT_ICE, ARROW, CANNON, SONIC, ANITAIR, WALL, SELL, TOTALIMAGES };
+        public enum EImages { FIRST_UPGRADE, FINAL_UPGRADE, ELEMENT_FIRE, ELEMENT_ICE, ARROW, CANNON, SONIC, ANTIAIR, WALL, SELL, TOTALIMAGES };
 
         public enum ETexts {TITLE,
                             MONEY,LIVES, TBFW, TBW, STAR1, STAR2, STAR3, STAR4, STAR5, START1, START2, END1, END2,
@@ -186,7 +186,7 @@ namespace GameMaterial.Screens
                 Sonic.position = new Vector2(250, 203);
                 Images[(int)EImages.SONIC] = Sonic;
                 AntiAir.position = new Vector2(318, 203);
-                Images[(int)EImages.ANITAIR] = AntiAir;
+                Images[(int)EImages.ANTIAIR] = AntiAir;
                 Wall.position = new Vector2(249, 267);
                 Images[(int)EImages.WALL] = Wall;
                 AnimatedEntity SellTower = new AnimatedEntity("Artwork\\Buttons\\Confirmation\\Sell_Tower", 0.5f, false);
@@ -604,7 +604,7 @@ namespace GameMaterial.Screens
                 }
                 if (!LevelLoader.LoadedLevel.AntiAir)
                 {
-                    Images[(int)EImages.ANITAIR].fullColor = color;
+                    Images[(int)EImages.ANTIAIR].fullColor = color;
                 }
                 if (!LevelLoader.LoadedLevel.Wall)
                 {
