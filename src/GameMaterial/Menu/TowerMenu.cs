@@ -88,9 +88,9 @@ namespace GameMaterial.Menu
             }
 
             //sell amount floating text
-            Rectangle floatingpostiton = new Rectangle(sellButton.boundingBox.X, sellButton.boundingBox.Y + sellButton.boundingBox.Height - 22,
+            Rectangle floatingPosition = new Rectangle(sellButton.boundingBox.X, sellButton.boundingBox.Y + sellButton.boundingBox.Height - 22,
                 sellButton.boundingBox.Width, 20);
-            sellAmount = new FloatingText(FloatingText.Alignment.MIDDLE, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            sellAmount = new FloatingText(FloatingText.Alignment.MIDDLE, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Green, sellButton.depth - 0.01f, 0.9f);
 
             //Create exit button

@@ -34,38 +34,38 @@ namespace GameMaterial.Menu.Special_Buttons
             position = _pos;
 
             //Create indfividual floating texts for the tower
-            Rectangle floatingpostiton = new Rectangle((int)_pos.X + 96, (int)_pos.Y + 16, 35, 9);
-            cost = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            Rectangle floatingPosition = new Rectangle((int)_pos.X + 96, (int)_pos.Y + 16, 35, 9);
+            cost = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
-            floatingpostiton.X += 91;
-            rng = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.X += 91;
+            rng = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
-            floatingpostiton.Y += 15;
-            uDmg = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.Y += 15;
+            uDmg = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
-            floatingpostiton.X -= 91;
-            dmg = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.X -= 91;
+            dmg = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
-            floatingpostiton.Y += 15;
-            spd = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.Y += 15;
+            spd = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
-            floatingpostiton.X += 91;
-            uDur = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.X += 91;
+            uDur = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
             //Name
-            floatingpostiton.X = (int)_pos.X + 6; floatingpostiton.Y = (int)_pos.Y + 2;
-            floatingpostiton.Width = 120;
-            name = new FloatingText(FloatingText.Alignment.MIDDLE, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.X = (int)_pos.X + 6; floatingPosition.Y = (int)_pos.Y + 2;
+            floatingPosition.Width = 120;
+            name = new FloatingText(FloatingText.Alignment.MIDDLE, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
-            floatingpostiton.Y -= 2; floatingpostiton.X += 175;
-            floatingpostiton.Width = 20;
-            level = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.Y -= 2; floatingPosition.X += 175;
+            floatingPosition.Width = 20;
+            level = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
             level.scale = 0.8f;

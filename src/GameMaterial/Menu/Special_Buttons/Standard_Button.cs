@@ -25,23 +25,23 @@ namespace GameMaterial.Menu.Special_Buttons
             : base(_ID, "Artwork\\Buttons\\InGame\\Tower Creation\\Basic", _pos, 1, 2, 0.04f)
         {
             //Create individual floating texts of the text
-            Rectangle floatingpostiton = new Rectangle((int)_pos.X + 96, (int)_pos.Y + 18, 30, 9);
-            cost = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            Rectangle floatingPosition = new Rectangle((int)_pos.X + 96, (int)_pos.Y + 18, 30, 9);
+            cost = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
-            floatingpostiton.Y += 15;
-            dmg = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.Y += 15;
+            dmg = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
-            floatingpostiton.Y += 15;
-            spd = new FloatingText(FloatingText.Alignment.LEFT, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.Y += 15;
+            spd = new FloatingText(FloatingText.Alignment.LEFT, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
 
             //Name
-            floatingpostiton.X = (int)_pos.X + 5; floatingpostiton.Y = (int)_pos.Y + 2;
-            floatingpostiton.Width = boundingBox.Width - 10; floatingpostiton.Height = boundingBox.Height;
-            name = new FloatingText(FloatingText.Alignment.MIDDLE, floatingpostiton, Doodle_Defense.Game1.font_Sketch,
+            floatingPosition.X = (int)_pos.X + 5; floatingPosition.Y = (int)_pos.Y + 2;
+            floatingPosition.Width = boundingBox.Width - 10; floatingPosition.Height = boundingBox.Height;
+            name = new FloatingText(FloatingText.Alignment.MIDDLE, floatingPosition, Doodle_Defense.Game1.font_Sketch,
                 Color.Black, 0.02f, 0.8f);
 
 
